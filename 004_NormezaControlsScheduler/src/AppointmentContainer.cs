@@ -1,0 +1,125 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+
+
+namespace Normeza.Controls.Scheduler
+{
+	[TemplateVisualState(GroupName = "SelectionStates", Name = "Normal")]
+	[TemplateVisualState(GroupName = "SelectionStates", Name = "Selected")]
+	public abstract partial class AppointmentContainer : Control
+	{
+		#region .UIElements.
+
+		const string TemplateChild_AppointmentPresenterContainer = "AppointmentPresenterContainer";
+
+		Grid _appointmentPresenterContainer;
+		internal Grid ELEMENT_AppointmentPresenterContainer
+		{
+			set { _appointmentPresenterContainer = value; }
+			get { return _appointmentPresenterContainer; }
+		}
+
+		#endregion
+
+		#region .Fields.
+
+		Scheduler _owningScheduler;
+		Series _series;
+		bool _isSelected;
+
+		#endregion
+
+		#region .Functions.
+
+		internal abstract DateTime BeginDateTime
+		{
+			get;
+		}
+
+		internal abstract DateTime EndDateTime
+		{
+			get;
+		}
+
+		internal abstract DateTime EndDate
+		{
+			get;
+		}
+
+		internal Scheduler OwningScheduler
+		{
+			set
+			{
+				_owningScheduler = value;
+			}
+			get
+			{
+				return _owningScheduler;
+			}
+		}
+
+		internal Series Series
+		{
+			set
+			{
+				_series = value;
+            }
+			get
+			{
+				return _series;
+            }
+		}
+
+		internal bool IsSelected
+		{
+			get
+			{
+				return _isSelected;
+			}
+			set
+			{
+				// The visual state switches at once and without a transition; before the template
+				// is applied, OnApplyTemplate sets it again.
+				_isSelected = value;
+				UpdateVisualState();
+			}
+		}
+
+		void UpdateVisualState()
+		{
+			string visualState = (IsSelected) ? VisualStates.VisualState_Selected : VisualStates.VisualState_Normal;
+			VisualStateManager.GoToState(this, visualState, false);
+		}
+
+		/// <summary>
+		/// This runs even for clicks that a child already marked handled, but only an unhandled
+		/// click clears SelectedItem; the container becomes the selected one either way.
+		/// </summary>
+		void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+		{
+            if (OwningScheduler != null)
+            {
+				if (!e.Handled)
+				{
+				    OwningScheduler.SelectedItem = null;
+				}
+				OwningScheduler.SelectedAppointmentContainer = this;
+			}
+		}
+
+		/// Determines if two appointments overlap on the same appointment container.
+		internal static bool AreAppointmentsOverlapping(IAppointment appointment1, IAppointment appointment2)
+		{
+			// Ranges that only touch do not overlap: one ending at 10:00 and another beginning at
+			// 10:00 return false, so they can share a column.
+			if ((appointment1.End <= appointment2.Begin && appointment1.Begin <= appointment2.Begin)
+				|| (appointment2.End <= appointment1.Begin && appointment2.Begin <= appointment1.Begin))
+				return false;
+			return true;
+		}
+		#endregion
+	}
+}
