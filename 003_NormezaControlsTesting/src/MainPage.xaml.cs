@@ -18,7 +18,7 @@ namespace Normeza.Controls.Testing
             var list = new ObservableCollection<IAppointment>();
             
             scheduler1.Date = new DateTime(2011, 3, 1);
-            scheduler1.ViewMode = SchedulerViewMode.Week;
+            scheduler1.ViewMode = SchedulerViewMode.TimelineWeek;
             // 30-minute steps over the 06:00–18:00 range give 24 slots. The range is 12 hours, and
             // 720 / 30 = 24.
             scheduler1.Interval = TimeSpan.FromMinutes(30);
@@ -46,32 +46,32 @@ namespace Normeza.Controls.Testing
 
         private void button1_Click(object sender, RoutedEventArgs e)
         {
-            scheduler1.ViewMode = SchedulerViewMode.Week;
+            scheduler1.ViewMode = SchedulerViewMode.CalendarDay;
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
         {
-            scheduler1.ViewMode = SchedulerViewMode.WorkWeek;
+            scheduler1.ViewMode = SchedulerViewMode.CalendarWeek;
         }
 
         private void button3_Click(object sender, RoutedEventArgs e)
         {
-            scheduler1.ViewMode = SchedulerViewMode.FullWeek;
+            scheduler1.ViewMode = SchedulerViewMode.CalendarWorkweek;
         }
 
         private void button4_Click(object sender, RoutedEventArgs e)
         {
-            scheduler1.ViewMode = SchedulerViewMode.Day;
+            scheduler1.ViewMode = SchedulerViewMode.TimelineDay;
         }
 
         private void button5_Click(object sender, RoutedEventArgs e)
         {
-            scheduler1.ViewMode = SchedulerViewMode.Month;
+            scheduler1.ViewMode = SchedulerViewMode.TimelineWeek;
         }
 
         private void button6_Click(object sender, RoutedEventArgs e)
         {
-            scheduler1.ViewMode = SchedulerViewMode.Agenda;
+            scheduler1.ViewMode = SchedulerViewMode.TimelineWorkweek;
         }
     }
 }

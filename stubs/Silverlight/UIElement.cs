@@ -1,0 +1,285 @@
+// Stand-in of Silverlight 4's element base classes (System.Windows): the element tree, inherited
+// DataContext, bindings, sizes and routed mouse events. No rendering.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+
+namespace System.Windows
+{
+    public enum Visibility { Visible, Collapsed }
+    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+
+    public struct Thickness
+    {
+        public Thickness(double uniformLength) : this(uniformLength, uniformLength, uniformLength, uniformLength) { }
+        public Thickness(double left, double top, double right, double bottom) : this() { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+        public override string ToString() { return Left + "," + Top + "," + Right + "," + Bottom; }
+    }
+
+    public struct CornerRadius
+    {
+        public CornerRadius(double uniformRadius) : this() { TopLeft = TopRight = BottomRight = BottomLeft = uniformRadius; }
+        public double TopLeft { get; set; }
+        public double TopRight { get; set; }
+        public double BottomRight { get; set; }
+        public double BottomLeft { get; set; }
+    }
+
+    public struct Size
+    {
+        public Size(double width, double height) : this() { Width = width; Height = height; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+
+    public struct Point
+    {
+        public Point(double x, double y) : this() { X = x; Y = y; }
+        public double X { get; set; }
+        public double Y { get; set; }
+    }
+
+    public class RoutedEvent
+    {
+        internal RoutedEvent(string name) { Name = name; }
+        internal string Name { get; private set; }
+    }
+
+    public class RoutedEventArgs : EventArgs
+    {
+        public object OriginalSource { get; internal set; }
+    }
+
+    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
+
+    public class SizeChangedEventArgs : RoutedEventArgs
+    {
+        internal SizeChangedEventArgs(Size previousSize, Size newSize) { PreviousSize = previousSize; NewSize = newSize; }
+        public Size PreviousSize { get; private set; }
+        public Size NewSize { get; private set; }
+    }
+
+    public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
+
+    public abstract class UIElement : DependencyObject
+    {
+        public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent("MouseLeftButtonDown");
+        public static readonly RoutedEvent MouseLeftButtonUpEvent = new RoutedEvent("MouseLeftButtonUp");
+        public static readonly RoutedEvent MouseRightButtonDownEvent = new RoutedEvent("MouseRightButtonDown");
+        public static readonly RoutedEvent MouseWheelEvent = new RoutedEvent("MouseWheel");
+
+        public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), null);
+        public static readonly DependencyProperty IsHitTestVisibleProperty = DependencyProperty.Register("IsHitTestVisible", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
+        public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
+
+        readonly List<KeyValuePair<RoutedEvent, KeyValuePair<Delegate, bool>>> _handlers = new List<KeyValuePair<RoutedEvent, KeyValuePair<Delegate, bool>>>();
+
+        public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
+        public bool IsHitTestVisible { get { return (bool)GetValue(IsHitTestVisibleProperty); } set { SetValue(IsHitTestVisibleProperty, value); } }
+        public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
+
+        public event MouseButtonEventHandler MouseLeftButtonDown { add { AddHandler(MouseLeftButtonDownEvent, value, false); } remove { RemoveHandler(MouseLeftButtonDownEvent, value); } }
+        public event MouseButtonEventHandler MouseLeftButtonUp { add { AddHandler(MouseLeftButtonUpEvent, value, false); } remove { RemoveHandler(MouseLeftButtonUpEvent, value); } }
+        public event MouseButtonEventHandler MouseRightButtonDown { add { AddHandler(MouseRightButtonDownEvent, value, false); } remove { RemoveHandler(MouseRightButtonDownEvent, value); } }
+        public event MouseWheelEventHandler MouseWheel { add { AddHandler(MouseWheelEvent, value, false); } remove { RemoveHandler(MouseWheelEvent, value); } }
+
+        public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo)
+        {
+            _handlers.Add(new KeyValuePair<RoutedEvent, KeyValuePair<Delegate, bool>>(routedEvent, new KeyValuePair<Delegate, bool>(handler, handledEventsToo)));
+        }
+
+        public void RemoveHandler(RoutedEvent routedEvent, Delegate handler)
+        {
+            int i = _handlers.FindIndex(h => h.Key == routedEvent && Equals(h.Value.Key, handler));
+            if (i >= 0)
+                _handlers.RemoveAt(i);
+        }
+
+        /// <summary>
+        /// One step of a bubbling mouse event: the control's OnXxx override runs always, handlers
+        /// added with += only while the event is unhandled, handlers added with handledEventsToo always.
+        /// </summary>
+        internal void RaiseRouted(RoutedEvent routedEvent, RoutedEventArgs e)
+        {
+            var control = this as Control;
+            if (control != null)
+            {
+                if (routedEvent == MouseLeftButtonDownEvent) control.OnMouseLeftButtonDownInternal((MouseButtonEventArgs)e);
+                else if (routedEvent == MouseLeftButtonUpEvent) control.OnMouseLeftButtonUpInternal((MouseButtonEventArgs)e);
+                else if (routedEvent == MouseRightButtonDownEvent) control.OnMouseRightButtonDownInternal((MouseButtonEventArgs)e);
+                else if (routedEvent == MouseWheelEvent) control.OnMouseWheelInternal((MouseWheelEventArgs)e);
+            }
+            foreach (var h in _handlers.Where(h => h.Key == routedEvent).ToList())
+                if (!IsHandled(e) || h.Value.Value)
+                {
+                    if (h.Value.Key is MouseButtonEventHandler)
+                        ((MouseButtonEventHandler)h.Value.Key)(this, (MouseButtonEventArgs)e);
+                    else
+                        ((MouseWheelEventHandler)h.Value.Key)(this, (MouseWheelEventArgs)e);
+                }
+        }
+
+        internal static bool IsHandled(RoutedEventArgs e)
+        {
+            var b = e as MouseButtonEventArgs;
+            if (b != null) return b.Handled;
+            var w = e as MouseWheelEventArgs;
+            return w != null && w.Handled;
+        }
+
+        #region Tree
+
+        internal UIElement ParentElement;
+
+        /// <summary>The children the stand-in walks for layout, input and the dump.</summary>
+        internal virtual IEnumerable<UIElement> ChildElements { get { return Enumerable.Empty<UIElement>(); } }
+
+        internal void AttachChild(UIElement child)
+        {
+            if (child == null)
+                return;
+            if (child.ParentElement != null && child.ParentElement != this)
+                throw new InvalidOperationException("Element is already the child of another element.");
+            child.ParentElement = this;
+            child.OnAncestorChanged();
+        }
+
+        internal void DetachChild(UIElement child)
+        {
+            if (child != null && child.ParentElement == this)
+            {
+                child.ParentElement = null;
+                child.OnAncestorChanged();
+            }
+        }
+
+        /// <summary>The inherited DataContext may differ now: bindings below re-resolve.</summary>
+        internal virtual void OnAncestorChanged()
+        {
+            foreach (var b in Bindings.Values.ToList())
+                b.Refresh();
+            foreach (var c in ChildElements.ToList())
+                c.OnAncestorChanged();
+        }
+
+        #endregion
+
+        public void UpdateLayout()
+        {
+            LayoutManager.UpdateLayout(this);
+        }
+    }
+
+    public class FrameworkElement : UIElement
+    {
+        public static readonly DependencyProperty DataContextProperty = DependencyProperty.Register("DataContext", typeof(object), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty MinWidthProperty = DependencyProperty.Register("MinWidth", typeof(double), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty MinHeightProperty = DependencyProperty.Register("MinHeight", typeof(double), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty MarginProperty = DependencyProperty.Register("Margin", typeof(Thickness), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(FrameworkElement), new PropertyMetadata(HorizontalAlignment.Stretch));
+        public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(FrameworkElement), new PropertyMetadata(VerticalAlignment.Stretch));
+        public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(Style), typeof(FrameworkElement), null);
+        public static readonly DependencyProperty NameProperty = DependencyProperty.Register("Name", typeof(string), typeof(FrameworkElement), new PropertyMetadata(string.Empty));
+        public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), null);
+
+        internal Dictionary<string, object> NameScope;
+        /// <summary>The control whose template created this element, for TemplateBinding.</summary>
+        internal FrameworkElement TemplatedParent;
+
+        public object DataContext { get { return GetValue(DataContextProperty); } set { SetValue(DataContextProperty, value); } }
+        public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
+        public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
+        public double MinWidth { get { return (double)GetValue(MinWidthProperty); } set { SetValue(MinWidthProperty, value); } }
+        public double MinHeight { get { return (double)GetValue(MinHeightProperty); } set { SetValue(MinHeightProperty, value); } }
+        public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
+        public HorizontalAlignment HorizontalAlignment { get { return (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); } set { SetValue(HorizontalAlignmentProperty, value); } }
+        public VerticalAlignment VerticalAlignment { get { return (VerticalAlignment)GetValue(VerticalAlignmentProperty); } set { SetValue(VerticalAlignmentProperty, value); } }
+        public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
+        public string Name { get { return (string)GetValue(NameProperty); } set { SetValue(NameProperty, value); } }
+        public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
+        public DependencyObject Parent { get { return ParentElement; } }
+        public ResourceDictionary Resources { get; set; }
+
+        public double ActualWidth { get; internal set; }
+        public double ActualHeight { get; internal set; }
+
+        public event SizeChangedEventHandler SizeChanged;
+        public event RoutedEventHandler Loaded;
+
+        internal void RaiseSizeChanged(Size previous, Size now)
+        {
+            if (SizeChanged != null)
+                SizeChanged(this, new SizeChangedEventArgs(previous, now) { OriginalSource = this });
+        }
+
+        internal override object GetInheritedOrDefault(DependencyProperty dp)
+        {
+            if (dp == DataContextProperty)
+            {
+                for (UIElement p = ParentElement; p != null; p = p.ParentElement)
+                {
+                    var fe = p as FrameworkElement;
+                    if (fe != null && fe.HasLocalValue(DataContextProperty))
+                        return fe.GetValue(DataContextProperty);
+                }
+                return null;
+            }
+            return base.GetInheritedOrDefault(dp);
+        }
+
+        internal override void OnPropertyValueChanged(DependencyProperty dp, object oldValue, object newValue)
+        {
+            if (dp == DataContextProperty)
+            {
+                foreach (var b in Bindings.Values.ToList())
+                    if (b.Target != this || b.Property != DataContextProperty)
+                        b.Refresh();
+                foreach (var c in ChildElements.ToList())
+                    c.OnAncestorChanged();
+            }
+        }
+
+        public BindingExpressionBase SetBinding(DependencyProperty dp, Binding binding)
+        {
+            BindingExpression old;
+            if (Bindings.TryGetValue(dp, out old))
+                old.Detach();
+            var expression = new BindingExpression(this, dp, binding);
+            Bindings[dp] = expression;
+            expression.Refresh();
+            return expression;
+        }
+
+        public BindingExpression GetBindingExpression(DependencyProperty dp)
+        {
+            BindingExpression b;
+            return Bindings.TryGetValue(dp, out b) ? b : null;
+        }
+
+        public object FindName(string name)
+        {
+            for (UIElement e = this; e != null; e = e.ParentElement)
+            {
+                var fe = e as FrameworkElement;
+                object found;
+                if (fe != null && fe.NameScope != null && fe.NameScope.TryGetValue(name, out found))
+                    return found;
+            }
+            return null;
+        }
+
+        public virtual void OnApplyTemplate()
+        {
+        }
+    }
+}
