@@ -10,10 +10,10 @@ namespace Normeza.Controls.Scheduler.Testing
         {
             InitializeComponent();
 
-            // Work-week view starting on this date; Interval, StartTime and EndTime give a 06:00
+            // Timeline view of this date's week; Interval, StartTime and EndTime give a 06:00
             // to 18:00 grid of 30-minute slots, that is 24 slots per day.
             this.scheduler1.Date = new DateTime(2011, 3, 1);
-            this.scheduler1.ViewMode = ViewMode.WorkWeek;
+            this.scheduler1.ViewMode = ViewMode.TimelineWeek;
             this.scheduler1.Interval = TimeSpan.FromMinutes(30);
             this.scheduler1.StartTime = TimeSpan.FromHours(6);
             this.scheduler1.EndTime = TimeSpan.FromHours(18);
@@ -63,22 +63,22 @@ namespace Normeza.Controls.Scheduler.Testing
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            this.scheduler1.ViewMode = ViewMode.Day;
+            this.scheduler1.ViewMode = ViewMode.TimelineDay;
         }
 
         private void Button1_Click(object sender, RoutedEventArgs e)
         {
-            this.scheduler1.ViewMode = ViewMode.WorkWeek;
+            this.scheduler1.ViewMode = ViewMode.TimelineWeek;
         }
 
         private void Button2_Click(object sender, RoutedEventArgs e)
         {
-            this.scheduler1.ViewMode = ViewMode.Week;
+            this.scheduler1.ViewMode = ViewMode.CalendarDay;
         }
 
         private void Button3_Click(object sender, RoutedEventArgs e)
         {
-            this.scheduler1.ViewMode = ViewMode.Month;
+            this.scheduler1.ViewMode = ViewMode.CalendarWeek;
         }
     }
 }

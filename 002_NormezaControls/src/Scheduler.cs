@@ -114,6 +114,15 @@ namespace Normeza.Controls
             ELEMENT_MenuItemDeleteDay.IsEnabled = false;
             ELEMENT_MenuItemDeleteRange.IsEnabled = false;
 
+            // The copy, paste and delete items only raise the matching events. The work is left to
+            // the handlers of those events.
+            ELEMENT_MenuItemCopyAppointment.Click += OnMenuItemCopyClicked;
+            ELEMENT_MenuItemCopyDay.Click += OnMenuItemCopyClicked;
+            ELEMENT_MenuItemCopyDataSeries.Click += OnMenuItemCopyClicked;
+            ELEMENT_MenuItemPaste.Click += OnMenuItemPasteClicked;
+            ELEMENT_MenuItemDeleteDay.Click += OnMenuItemDeleteClicked;
+            ELEMENT_MenuItemDeleteRange.Click += OnMenuItemDeleteClicked;
+
             ELEMENT_ContextMenu.Items.Add(ELEMENT_MenuItemAutoSizeInterval);
             ELEMENT_ContextMenu.Items.Add(ELEMENT_MenuItemAutoSizeRowHeight);
             ELEMENT_ContextMenu.Items.Add(new Separator());
@@ -169,6 +178,24 @@ namespace Normeza.Controls
         public event EventHandler<PasteEventArgs> OnPasteClicked;
 
         public event EventHandler<CopyEventArgs> OnCopyClicked;
+
+        void OnMenuItemCopyClicked(object sender, RoutedEventArgs e)
+        {
+            if (OnCopyClicked != null)
+                OnCopyClicked(this, new CopyEventArgs());
+        }
+
+        void OnMenuItemPasteClicked(object sender, RoutedEventArgs e)
+        {
+            if (OnPasteClicked != null)
+                OnPasteClicked(this, new PasteEventArgs());
+        }
+
+        void OnMenuItemDeleteClicked(object sender, RoutedEventArgs e)
+        {
+            if (OnDeleteClicked != null)
+                OnDeleteClicked(this, new DeleteEventArgs());
+        }
 
         public event EventHandler<SelectedItemChangedEventArgs> SelectedItemChanged;
         #endregion

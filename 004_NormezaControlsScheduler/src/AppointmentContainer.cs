@@ -120,6 +120,30 @@ namespace Normeza.Controls.Scheduler
 				return false;
 			return true;
 		}
+
+		/// <summary>
+		/// Returns the shown time from BeginDateTime up to dateTime: for each day from BeginDateTime
+		/// to EndDate, the part of StartTime..VisibleEndTime that lies before dateTime. Hidden hours
+		/// and time outside the days count nothing. Example: days 28 Feb - 6 Mar, 06:00-18:00, and
+		/// 1 Mar 13:15 give 12h of 28 Feb plus 7h 15min of 1 Mar, 19h 15min.
+		/// </summary>
+		internal TimeSpan GetVisibleTimeUntil(DateTime dateTime)
+		{
+			TimeSpan visibleTime = TimeSpan.Zero;
+			if (OwningScheduler == null)
+				return visibleTime;
+
+			for (DateTime day = BeginDateTime.Date; day <= EndDate; day = day.AddDays(1))
+			{
+				DateTime visibleBegin = day.Add(OwningScheduler.StartTime);
+				DateTime visibleEnd = day.Add(OwningScheduler.VisibleEndTime);
+				if (dateTime < visibleEnd)
+					visibleEnd = dateTime;
+				if (visibleEnd > visibleBegin)
+					visibleTime = visibleTime.Add(visibleEnd.Subtract(visibleBegin));
+			}
+			return visibleTime;
+		}
 		#endregion
 	}
 }

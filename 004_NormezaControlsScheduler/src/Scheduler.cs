@@ -751,6 +751,7 @@ namespace Normeza.Controls.Scheduler
                         else
                         {
                             series.Add(appointment);
+                            series.NotifyCollectionChanged(NotifyCollectionChangedAction.Replace, appointment, null);
                         }
                     }
                     break;
@@ -763,6 +764,7 @@ namespace Normeza.Controls.Scheduler
                             return;
 
                         series.Remove(appointment);
+                        series.NotifyCollectionChanged(NotifyCollectionChangedAction.Replace, null, appointment);
 
                         // A series left without appointments is removed, so its row disappears.
                         if (series.Count == 0)
