@@ -92,6 +92,13 @@ namespace Normeza.Controls
             // next Appointment set or template apply brings the display up to date.
             if (DataSeriesPresenter == null || DataSeriesPresenter.Scheduler == null)
                 return;
+            // A presenter that a redraw or a rebuild of the rows has dropped lets go of the
+            // appointment, or each change would redraw the row once more for every dropped one.
+            if (Parent == null || DataSeriesPresenter.DataSeries.DataSeriesPresenter != DataSeriesPresenter)
+            {
+                UnwireNotifyPropertyChangedEvent();
+                return;
+            }
 
             UpdateAppointmentPresenter();
             // The series is refreshed as well, since a change to Begin or End can move this block

@@ -178,7 +178,7 @@ namespace Normeza.Controls
             foreach (var appointmentPresenter in appointments.OrderBy(a => a.Appointment.Begin))
             {
                 // A booking starts out spanning every lane. It keeps the full height unless a
-                // later booking lands beside it.
+                // booking beside it sits in a lower lane.
                 Grid.SetRowSpan(appointmentPresenter, layerCount);
 
                 for (int i = 0; i < rows.Count; i++)
@@ -190,6 +190,8 @@ namespace Normeza.Controls
                     {
                         Grid.SetRow(appointmentPresenter, i);
                         row.Add(appointmentPresenter);
+                        if (rows.Skip(i + 1).Any(r => r.Any(a => AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment))))
+                            Grid.SetRowSpan(appointmentPresenter, 1);
                         break;
                     }
                     else

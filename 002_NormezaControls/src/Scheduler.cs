@@ -712,6 +712,8 @@ namespace Normeza.Controls
                 ELEMENT_DataSeriesContainer.Children.Add(new DataSeriesPresenter { DataSeries = dataSeries, Scheduler = this });
                 ELEMENT_DataSeriesHeaderContainer.Children.Add(new DataSeriesHeader { DataSeries = dataSeries, Scheduler = this });
             }
+            // The new rows and headers take the row height, which also depends on how many rows show.
+            UpdateRowHeight();
         }
 
         internal void MoveDataSeries(DataSeries dataSeries, int index)

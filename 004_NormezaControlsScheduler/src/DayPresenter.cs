@@ -119,8 +119,8 @@ namespace Normeza.Controls.Scheduler
 			}
 
 			// Taken in order of Begin, each presenter first spans every column and then takes the
-			// first column where it overlaps nothing. Presenters it overlaps in earlier columns
-			// shrink to a single column.
+			// first column where it overlaps nothing; its span ends before the next column holding
+			// one it overlaps. Presenters it overlaps in earlier columns shrink to a single column.
 			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
 			{
 				Grid.SetColumnSpan(appointmentPresenter, maxOverlaps);
@@ -134,6 +134,9 @@ namespace Normeza.Controls.Scheduler
 					{
 						Grid.SetColumn(appointmentPresenter, x);
 						columnListOfAppointmentPresenters.Add(appointmentPresenter);
+						int right = columnsList.FindIndex(x + 1, c => c.Any(a => AppointmentContainer.AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)));
+						if (right > 0)
+							Grid.SetColumnSpan(appointmentPresenter, right - x);
 						break;
 					}
 					foreach (var appointPresAA in overlaps)

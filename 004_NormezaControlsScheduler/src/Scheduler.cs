@@ -271,8 +271,8 @@ namespace Normeza.Controls.Scheduler
 
         public void ShowRow(object groupingMember)
         {
-            // Keys are compared with ==, which for object operands is reference equality.
-            Series series = Series.FirstOrDefault(s => s.Key == groupingMember);
+            // Keys are compared by value, as InitializeSeries groups them.
+            Series series = Series.FirstOrDefault(s => Equals(s.Key, groupingMember));
 
             if (series != null)
                 series.IsVisible = true;
@@ -280,7 +280,7 @@ namespace Normeza.Controls.Scheduler
 
         public void HideRow(object groupingMember)
         {
-            Series series = Series.FirstOrDefault(s => s.Key == groupingMember);
+            Series series = Series.FirstOrDefault(s => Equals(s.Key, groupingMember));
 
             if (series != null)
                 series.IsVisible = false;
@@ -738,7 +738,7 @@ namespace Normeza.Controls.Scheduler
                 case NotifyCollectionChangedAction.Add:
                     foreach (IAppointment appointment in e.NewItems.OfType<IAppointment>())
                     {
-                        series = Series.FirstOrDefault(d => d.Key == appointment.GroupingMember);
+                        series = Series.FirstOrDefault(d => Equals(d.Key, appointment.GroupingMember));
 
                         if (series == null)
                         {
@@ -758,7 +758,7 @@ namespace Normeza.Controls.Scheduler
                 case NotifyCollectionChangedAction.Remove:
                     foreach (IAppointment appointment in e.OldItems.OfType<IAppointment>())
                     {
-                        series = Series.FirstOrDefault(d => d.Key == appointment.GroupingMember);
+                        series = Series.FirstOrDefault(d => Equals(d.Key, appointment.GroupingMember));
 
                         if (series == null)
                             return;
@@ -1377,6 +1377,10 @@ namespace Normeza.Controls.Scheduler
             // presenters share one series, so only the clicked container is marked.
             set
             {
+                // A series selected through its header is unselected as well.
+                if (InternalViewMode == InternalViewMode.Timeline)
+                    UnselectSeries(_selectedSeries);
+
                 if (_selectedAppointmentContainer != null)
                 {
                     if (InternalViewMode == InternalViewMode.Timeline)
@@ -1614,6 +1618,10 @@ namespace Normeza.Controls.Scheduler
                     }
                     break;
             }
+
+            // The new row and header of the selected series are highlighted again.
+            if (InternalViewMode == InternalViewMode.Timeline)
+                SelectSeries(_selectedSeries);
 
             // New RowDefinitions have default heights, so the auto-size or fixed height is applied
             // again after every rebuild.

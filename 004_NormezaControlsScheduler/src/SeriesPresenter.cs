@@ -97,7 +97,8 @@ namespace Normeza.Controls.Scheduler
 			}
 
 			// Taken in order of Begin, each presenter first spans every row and then takes the first
-			// row where it overlaps nothing. Presenters it overlaps in earlier rows shrink to one row.
+			// row where it overlaps nothing; its span ends above the next row holding one it overlaps.
+			// Presenters it overlaps in earlier rows shrink to one row.
 			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
 			{
 				Grid.SetRowSpan(appointmentPresenter, maxOverlaps);
@@ -110,6 +111,9 @@ namespace Normeza.Controls.Scheduler
 					{
 						Grid.SetRow(appointmentPresenter, y);
 						rowsList[y].Add(appointmentPresenter);
+						int below = rowsList.FindIndex(y + 1, r => r.Any(a => AppointmentContainer.AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)));
+						if (below > 0)
+							Grid.SetRowSpan(appointmentPresenter, below - y);
 						break;
 					}
 					foreach (var overlap in overlaps)
