@@ -45,12 +45,6 @@ namespace System.Windows
                 Startup(this, new StartupEventArgs());
         }
 
-        internal void RaiseExit()
-        {
-            if (Exit != null)
-                Exit(this, EventArgs.Empty);
-        }
-
         /// <summary>Hands an exception that escaped an input to UnhandledException; true when a handler took it.</summary>
         internal bool RaiseUnhandledException(Exception exception)
         {
@@ -94,7 +88,7 @@ namespace System.Windows
         readonly Dispatcher _dispatcher = new Dispatcher();
 
         public static Deployment Current { get { return _current; } }
-        public new Dispatcher Dispatcher { get { return _dispatcher; } }
+        public Dispatcher Dispatcher { get { return _dispatcher; } }
     }
 }
 

@@ -9,7 +9,7 @@ using System.Windows;
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay, OneTime, TwoWay }
+    public enum BindingMode { OneWay, TwoWay }
 
     public interface IValueConverter
     {
@@ -25,7 +25,6 @@ namespace System.Windows.Data
         public object Source { get; set; }
         public BindingMode Mode { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         /// <summary>Set by the XAML reader for {TemplateBinding}: the source is the templated parent.</summary>
         internal bool IsTemplateBinding { get; set; }
     }
@@ -57,8 +56,6 @@ namespace System.Windows.Data
 
         internal FrameworkElement Target { get; private set; }
         internal DependencyProperty Property { get; private set; }
-        public Binding ParentBinding { get { return _binding; } }
-        public object DataItem { get { return _source; } }
 
         internal void Detach()
         {
@@ -118,7 +115,7 @@ namespace System.Windows.Data
             if (!resolved)
                 return;
             if (_binding.Converter != null)
-                current = _binding.Converter.Convert(current, Property.PropertyType, _binding.ConverterParameter, CultureInfo.CurrentCulture);
+                current = _binding.Converter.Convert(current, Property.PropertyType, null, CultureInfo.CurrentCulture);
             _updatingTarget = true;
             try
             {
@@ -184,7 +181,7 @@ namespace System.Windows.Data
             var property = dp == null ? _leaf.GetType().GetProperty(_leafName, BindingFlags.Public | BindingFlags.Instance) : null;
             Type sourceType = dp != null ? dp.PropertyType : property != null ? property.PropertyType : typeof(object);
             if (_binding.Converter != null)
-                value = _binding.Converter.ConvertBack(value, sourceType, _binding.ConverterParameter, CultureInfo.CurrentCulture);
+                value = _binding.Converter.ConvertBack(value, sourceType, null, CultureInfo.CurrentCulture);
             if (value == null && sourceType.IsValueType && Nullable.GetUnderlyingType(sourceType) == null)
                 return;
             _updatingSource = true;

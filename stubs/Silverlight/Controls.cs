@@ -23,23 +23,11 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty TemplateProperty = DependencyProperty.Register("Template", typeof(ControlTemplate), typeof(Control), null);
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Register("IsEnabled", typeof(bool), typeof(Control), new PropertyMetadata(true));
-        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(Brush), typeof(Control), null);
-        public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Register("Foreground", typeof(Brush), typeof(Control), null);
-        public static readonly DependencyProperty BorderBrushProperty = DependencyProperty.Register("BorderBrush", typeof(Brush), typeof(Control), null);
-        public static readonly DependencyProperty BorderThicknessProperty = DependencyProperty.Register("BorderThickness", typeof(Thickness), typeof(Control), null);
         public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(Thickness), typeof(Control), null);
-        public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(Control), new PropertyMetadata(11.0));
-        public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Register("FontWeight", typeof(FontWeight), typeof(Control), null);
 
         public ControlTemplate Template { get { return (ControlTemplate)GetValue(TemplateProperty); } set { SetValue(TemplateProperty, value); } }
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
-        public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
-        public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
-        public Brush BorderBrush { get { return (Brush)GetValue(BorderBrushProperty); } set { SetValue(BorderBrushProperty, value); } }
-        public Thickness BorderThickness { get { return (Thickness)GetValue(BorderThicknessProperty); } set { SetValue(BorderThicknessProperty, value); } }
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
-        public double FontSize { get { return (double)GetValue(FontSizeProperty); } set { SetValue(FontSizeProperty, value); } }
-        public FontWeight FontWeight { get { return (FontWeight)GetValue(FontWeightProperty); } set { SetValue(FontWeightProperty, value); } }
 
         /// <summary>The type whose Style in Themes/generic.xaml of its assembly gives the template.</summary>
         protected object DefaultStyleKey { get; set; }
@@ -142,7 +130,7 @@ namespace System.Windows.Controls
 
         internal override IEnumerable<UIElement> LooklessChildren
         {
-            get { return _contentElement != null ? new[] { _contentElement } : Enumerable.Empty<UIElement>(); }
+            get { return ElementsOf(_contentElement); }
         }
     }
 
@@ -157,37 +145,12 @@ namespace System.Windows.Controls
         {
             base.OnPropertyValueChanged(dp, oldValue, newValue);
             if (dp == ContentProperty)
-            {
-                DetachChild(oldValue as UIElement);
-                AttachChild(newValue as UIElement);
-            }
+                ReplaceChild(oldValue, newValue);
         }
 
         internal override IEnumerable<UIElement> LooklessChildren
         {
-            get { return Content != null ? new[] { Content } : Enumerable.Empty<UIElement>(); }
-        }
-    }
-
-    public class ContentPresenter : FrameworkElement
-    {
-        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentPresenter), null);
-
-        public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
-
-        internal override void OnPropertyValueChanged(DependencyProperty dp, object oldValue, object newValue)
-        {
-            base.OnPropertyValueChanged(dp, oldValue, newValue);
-            if (dp == ContentProperty)
-            {
-                DetachChild(oldValue as UIElement);
-                AttachChild(newValue as UIElement);
-            }
-        }
-
-        internal override IEnumerable<UIElement> ChildElements
-        {
-            get { return Content is UIElement ? new[] { (UIElement)Content } : Enumerable.Empty<UIElement>(); }
+            get { return ElementsOf(Content); }
         }
     }
 
@@ -246,10 +209,6 @@ namespace System.Windows.Controls
         public Orientation Orientation { get { return (Orientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
     }
 
-    public class Canvas : Panel
-    {
-    }
-
     public struct GridLength
     {
         public GridLength(double pixels) : this(pixels, GridUnitType.Pixel) { }
@@ -267,14 +226,12 @@ namespace System.Windows.Controls
     {
         public RowDefinition() { Height = new GridLength(1, GridUnitType.Star); }
         public GridLength Height { get; set; }
-        public double ActualHeight { get; internal set; }
     }
 
     public class ColumnDefinition : DependencyObject
     {
         public ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star); }
         public GridLength Width { get; set; }
-        public double ActualWidth { get; internal set; }
     }
 
     public class RowDefinitionCollection : Collection<RowDefinition> { }
@@ -286,7 +243,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
         public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-        public static readonly DependencyProperty ShowGridLinesProperty = DependencyProperty.Register("ShowGridLines", typeof(bool), typeof(Grid), null);
 
         public Grid()
         {
@@ -296,7 +252,6 @@ namespace System.Windows.Controls
 
         public RowDefinitionCollection RowDefinitions { get; private set; }
         public ColumnDefinitionCollection ColumnDefinitions { get; private set; }
-        public bool ShowGridLines { get { return (bool)GetValue(ShowGridLinesProperty); } set { SetValue(ShowGridLinesProperty, value); } }
 
         public static int GetRow(FrameworkElement element) { return (int)element.GetValue(RowProperty); }
         public static void SetRow(FrameworkElement element, int value) { element.SetValue(RowProperty, value); }
@@ -329,15 +284,12 @@ namespace System.Windows.Controls
         {
             base.OnPropertyValueChanged(dp, oldValue, newValue);
             if (dp == ChildProperty)
-            {
-                DetachChild(oldValue as UIElement);
-                AttachChild(newValue as UIElement);
-            }
+                ReplaceChild(oldValue, newValue);
         }
 
         internal override IEnumerable<UIElement> ChildElements
         {
-            get { return Child != null ? new[] { Child } : Enumerable.Empty<UIElement>(); }
+            get { return ElementsOf(Child); }
         }
     }
 
@@ -347,25 +299,19 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBlock), new PropertyMetadata(string.Empty));
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register("FontSize", typeof(double), typeof(TextBlock), new PropertyMetadata(11.0));
         public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Register("FontWeight", typeof(FontWeight), typeof(TextBlock), null);
-        public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Register("Foreground", typeof(Brush), typeof(TextBlock), null);
         public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Register("TextWrapping", typeof(TextWrapping), typeof(TextBlock), null);
-        public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Register("TextAlignment", typeof(TextAlignment), typeof(TextBlock), null);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public double FontSize { get { return (double)GetValue(FontSizeProperty); } set { SetValue(FontSizeProperty, value); } }
         public FontWeight FontWeight { get { return (FontWeight)GetValue(FontWeightProperty); } set { SetValue(FontWeightProperty, value); } }
-        public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
         public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
-        public TextAlignment TextAlignment { get { return (TextAlignment)GetValue(TextAlignmentProperty); } set { SetValue(TextAlignmentProperty, value); } }
     }
 
     public class TextBox : Control
     {
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), new PropertyMetadata(string.Empty));
-        public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Register("TextAlignment", typeof(TextAlignment), typeof(TextBox), null);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
-        public TextAlignment TextAlignment { get { return (TextAlignment)GetValue(TextAlignmentProperty); } set { SetValue(TextAlignmentProperty, value); } }
     }
 
     public class Button : ButtonBase
@@ -569,7 +515,3 @@ namespace System.Windows.Controls.Primitives
     }
 }
 
-namespace System.Windows
-{
-    public enum TextAlignment { Left, Center, Right }
-}

@@ -38,8 +38,6 @@ namespace System.Windows
     /// </summary>
     public class DependencyProperty
     {
-        public static readonly object UnsetValue = new object();
-
         DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata, bool attached)
         {
             Name = name; PropertyType = propertyType; OwnerType = ownerType; Metadata = metadata; IsAttached = attached;
@@ -93,9 +91,6 @@ namespace System.Windows
         /// <summary>Raised after any property of this object changed (bindings listen to it).</summary>
         internal event Action<DependencyObject, DependencyProperty> PropertyValueChanged;
 
-        public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
-        public bool CheckAccess() { return true; }
-
         public object GetValue(DependencyProperty dp)
         {
             object value;
@@ -111,12 +106,6 @@ namespace System.Windows
 
         internal bool HasLocalValue(DependencyProperty dp) { return _values.ContainsKey(dp); }
 
-        public object ReadLocalValue(DependencyProperty dp)
-        {
-            object value;
-            return _values.TryGetValue(dp, out value) ? value : DependencyProperty.UnsetValue;
-        }
-
         public void SetValue(DependencyProperty dp, object value)
         {
             if (value != null && !dp.PropertyType.IsInstanceOfType(value))
@@ -125,15 +114,6 @@ namespace System.Windows
             _values[dp] = value;
             if (!Equals(oldValue, value))
                 Changed(dp, oldValue, value);
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            object oldValue = GetValue(dp);
-            _values.Remove(dp);
-            object newValue = GetValue(dp);
-            if (!Equals(oldValue, newValue))
-                Changed(dp, oldValue, newValue);
         }
 
         internal void Changed(DependencyProperty dp, object oldValue, object newValue)
@@ -159,12 +139,9 @@ namespace System.Windows.Threading
     {
         readonly Queue<Action> _queue = new Queue<Action>();
 
-        public bool CheckAccess() { return true; }
-
-        public DispatcherOperation BeginInvoke(Action a)
+        public void BeginInvoke(Action a)
         {
             _queue.Enqueue(a);
-            return new DispatcherOperation();
         }
 
         /// <summary>Runs the queued work, including work queued while it runs.</summary>
@@ -173,9 +150,5 @@ namespace System.Windows.Threading
             while (_queue.Count > 0)
                 _queue.Dequeue()();
         }
-    }
-
-    public class DispatcherOperation
-    {
     }
 }

@@ -72,11 +72,6 @@ namespace SilverlightStandIn
             Input(() => Route(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs { OriginalSource = element }));
         }
 
-        public static void LeftMouseUp(UIElement element)
-        {
-            Input(() => Route(element, UIElement.MouseLeftButtonUpEvent, new MouseButtonEventArgs { OriginalSource = element }));
-        }
-
         public static void RightMouseDown(UIElement element)
         {
             Input(() => Route(element, UIElement.MouseRightButtonDownEvent, new MouseButtonEventArgs { OriginalSource = element }));
@@ -169,7 +164,7 @@ namespace SilverlightStandIn
         }
 
         /// <summary>Type, x:Name, text, size and margin when set, grid cell, and states of one element.</summary>
-        public static string Describe(UIElement element)
+        static string Describe(UIElement element)
         {
             var line = new StringBuilder(element.GetType().Name);
             var fe = element as FrameworkElement;

@@ -19,18 +19,12 @@ namespace System.Windows.Media
 
     public static class Colors
     {
-        public static Color Black { get { return Color.FromArgb(255, 0, 0, 0); } }
-        public static Color Blue { get { return Color.FromArgb(255, 0, 0, 255); } }
         public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
         public static Color LightGray { get { return Color.FromArgb(255, 211, 211, 211); } }
-        public static Color DarkGray { get { return Color.FromArgb(255, 169, 169, 169); } }
         public static Color Green { get { return Color.FromArgb(255, 0, 128, 0); } }
-        public static Color Orange { get { return Color.FromArgb(255, 255, 165, 0); } }
         public static Color Purple { get { return Color.FromArgb(255, 128, 0, 128); } }
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
-        public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
-        public static Color Yellow { get { return Color.FromArgb(255, 255, 255, 0); } }
     }
 
     public abstract class Brush : DependencyObject
@@ -57,22 +51,14 @@ namespace System.Windows.Media
 
     public static class FontWeights
     {
-        public static FontWeight Normal { get { return new FontWeight { Weight = 400 }; } }
-        public static FontWeight SemiBold { get { return new FontWeight { Weight = 600 }; } }
         public static FontWeight Bold { get { return new FontWeight { Weight = 700 }; } }
     }
 }
 
 namespace System.Windows.Media.Imaging
 {
-    public abstract class BitmapSource : ImageSource
-    {
-        public int PixelWidth { get; protected set; }
-        public int PixelHeight { get; protected set; }
-    }
-
-    /// <summary>Reads the PNG named by its URI from the resources of the assembly the URI names.</summary>
-    public class BitmapImage : BitmapSource
+    /// <summary>A bitmap from the resources of the assembly its URI names; a missing resource throws.</summary>
+    public class BitmapImage : ImageSource
     {
         public BitmapImage() { }
 
@@ -80,14 +66,8 @@ namespace System.Windows.Media.Imaging
         {
             UriSource = uriSource;
             using (var stream = Application.OpenResource(uriSource))
-            {
                 if (stream == null)
                     throw new FileNotFoundException("Image resource not found: " + uriSource);
-                var header = new byte[24];
-                stream.Read(header, 0, 24);
-                PixelWidth = (header[16] << 24) | (header[17] << 16) | (header[18] << 8) | header[19];
-                PixelHeight = (header[20] << 24) | (header[21] << 16) | (header[22] << 8) | header[23];
-            }
         }
 
         public Uri UriSource { get; set; }
@@ -101,12 +81,8 @@ namespace System.Windows.Shapes
     public abstract class Shape : FrameworkElement
     {
         public static readonly DependencyProperty FillProperty = DependencyProperty.Register("Fill", typeof(Brush), typeof(Shape), null);
-        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(Shape), null);
-        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(Shape), new PropertyMetadata(1.0));
 
         public Brush Fill { get { return (Brush)GetValue(FillProperty); } set { SetValue(FillProperty, value); } }
-        public Brush Stroke { get { return (Brush)GetValue(StrokeProperty); } set { SetValue(StrokeProperty, value); } }
-        public double StrokeThickness { get { return (double)GetValue(StrokeThicknessProperty); } set { SetValue(StrokeThicknessProperty, value); } }
     }
 
     public class Rectangle : Shape

@@ -15,7 +15,6 @@ namespace System.Windows
     public class Style
     {
         public Style() { Setters = new List<Setter>(); }
-        public Style(Type targetType) : this() { TargetType = targetType; }
         public Type TargetType { get; set; }
         public List<Setter> Setters { get; private set; }
     }
@@ -39,7 +38,7 @@ namespace System.Windows
             if (!GenericThemes.TryGetValue(assembly, out theme))
             {
                 var stream = assembly.GetManifestResourceStream("Themes/generic.xaml");
-                theme = stream == null ? new ResourceDictionary() : (ResourceDictionary)XamlReader.Load(XDocument.Load(stream).Root, assembly, null, null);
+                theme = stream == null ? new ResourceDictionary() : (ResourceDictionary)XamlReader.Build(XDocument.Load(stream).Root, assembly, new Dictionary<string, object>(), null);
                 GenericThemes[assembly] = theme;
             }
             return theme;
@@ -131,12 +130,6 @@ namespace System.Windows
         public string GroupName { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class TemplatePartAttribute : Attribute
-    {
-        public string Name { get; set; }
-        public Type Type { get; set; }
-    }
 }
 
 namespace System.Windows.Markup

@@ -70,15 +70,12 @@ namespace System.Windows.Controls
         {
             base.OnPropertyValueChanged(dp, oldValue, newValue);
             if (dp == HeaderProperty)
-            {
-                DetachChild(oldValue as UIElement);
-                AttachChild(newValue as UIElement);
-            }
+                ReplaceChild(oldValue, newValue);
         }
 
         internal override IEnumerable<UIElement> LooklessChildren
         {
-            get { return (Header is UIElement ? new[] { (UIElement)Header } : Enumerable.Empty<UIElement>()).Concat(base.LooklessChildren); }
+            get { return ElementsOf(Header).Concat(base.LooklessChildren); }
         }
     }
 
@@ -99,15 +96,12 @@ namespace System.Windows.Controls
         {
             base.OnPropertyValueChanged(dp, oldValue, newValue);
             if (dp == HeaderProperty)
-            {
-                DetachChild(oldValue as UIElement);
-                AttachChild(newValue as UIElement);
-            }
+                ReplaceChild(oldValue, newValue);
         }
 
         internal override IEnumerable<UIElement> LooklessChildren
         {
-            get { return (Header is UIElement ? new[] { (UIElement)Header } : Enumerable.Empty<UIElement>()).Concat(base.LooklessChildren); }
+            get { return ElementsOf(Header).Concat(base.LooklessChildren); }
         }
     }
 
@@ -123,15 +117,12 @@ namespace System.Windows.Controls
         {
             base.OnPropertyValueChanged(dp, oldValue, newValue);
             if (dp == IconProperty)
-            {
-                DetachChild(oldValue as UIElement);
-                AttachChild(newValue as UIElement);
-            }
+                ReplaceChild(oldValue, newValue);
         }
 
         internal override IEnumerable<UIElement> LooklessChildren
         {
-            get { return (Icon is UIElement ? new[] { (UIElement)Icon } : Enumerable.Empty<UIElement>()).Concat(base.LooklessChildren); }
+            get { return ElementsOf(Icon).Concat(base.LooklessChildren); }
         }
 
         /// <summary>Raises Click and closes the context menu that holds the item.</summary>
@@ -205,7 +196,6 @@ namespace System.Windows.Input
 {
     public class MouseEventArgs : RoutedEventArgs
     {
-        public Point GetPosition(UIElement relativeTo) { return new Point(); }
     }
 
     public class MouseButtonEventArgs : MouseEventArgs
@@ -220,7 +210,6 @@ namespace System.Windows.Input
         public bool Handled { get; set; }
     }
 
-    public delegate void MouseEventHandler(object sender, MouseEventArgs e);
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
     public delegate void MouseWheelEventHandler(object sender, MouseWheelEventArgs e);
 }

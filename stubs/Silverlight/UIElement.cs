@@ -40,13 +40,6 @@ namespace System.Windows
         public double Height { get; set; }
     }
 
-    public struct Point
-    {
-        public Point(double x, double y) : this() { X = x; Y = y; }
-        public double X { get; set; }
-        public double Y { get; set; }
-    }
-
     public class RoutedEvent
     {
         internal RoutedEvent(string name) { Name = name; }
@@ -77,14 +70,10 @@ namespace System.Windows
         public static readonly RoutedEvent MouseWheelEvent = new RoutedEvent("MouseWheel");
 
         public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), null);
-        public static readonly DependencyProperty IsHitTestVisibleProperty = DependencyProperty.Register("IsHitTestVisible", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
-        public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
 
         readonly List<KeyValuePair<RoutedEvent, KeyValuePair<Delegate, bool>>> _handlers = new List<KeyValuePair<RoutedEvent, KeyValuePair<Delegate, bool>>>();
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
-        public bool IsHitTestVisible { get { return (bool)GetValue(IsHitTestVisibleProperty); } set { SetValue(IsHitTestVisibleProperty, value); } }
-        public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
 
         public event MouseButtonEventHandler MouseLeftButtonDown { add { AddHandler(MouseLeftButtonDownEvent, value, false); } remove { RemoveHandler(MouseLeftButtonDownEvent, value); } }
         public event MouseButtonEventHandler MouseLeftButtonUp { add { AddHandler(MouseLeftButtonUpEvent, value, false); } remove { RemoveHandler(MouseLeftButtonUpEvent, value); } }
@@ -152,6 +141,19 @@ namespace System.Windows
             child.OnAncestorChanged();
         }
 
+        /// <summary>A child-valued property changed: its old element leaves the tree, the new one joins it.</summary>
+        internal void ReplaceChild(object oldValue, object newValue)
+        {
+            DetachChild(oldValue as UIElement);
+            AttachChild(newValue as UIElement);
+        }
+
+        /// <summary>The value as a child list: one element, or none when it is not an element.</summary>
+        internal static IEnumerable<UIElement> ElementsOf(object value)
+        {
+            return value is UIElement ? new[] { (UIElement)value } : Enumerable.Empty<UIElement>();
+        }
+
         internal void DetachChild(UIElement child)
         {
             if (child != null && child.ParentElement == this)
@@ -184,13 +186,11 @@ namespace System.Windows
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register("Width", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
         public static readonly DependencyProperty HeightProperty = DependencyProperty.Register("Height", typeof(double), typeof(FrameworkElement), new PropertyMetadata(double.NaN));
         public static readonly DependencyProperty MinWidthProperty = DependencyProperty.Register("MinWidth", typeof(double), typeof(FrameworkElement), null);
-        public static readonly DependencyProperty MinHeightProperty = DependencyProperty.Register("MinHeight", typeof(double), typeof(FrameworkElement), null);
         public static readonly DependencyProperty MarginProperty = DependencyProperty.Register("Margin", typeof(Thickness), typeof(FrameworkElement), null);
         public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(FrameworkElement), new PropertyMetadata(HorizontalAlignment.Stretch));
         public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(FrameworkElement), new PropertyMetadata(VerticalAlignment.Stretch));
         public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(Style), typeof(FrameworkElement), null);
         public static readonly DependencyProperty NameProperty = DependencyProperty.Register("Name", typeof(string), typeof(FrameworkElement), new PropertyMetadata(string.Empty));
-        public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), null);
 
         internal Dictionary<string, object> NameScope;
         /// <summary>The control whose template created this element, for TemplateBinding.</summary>
@@ -200,21 +200,17 @@ namespace System.Windows
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
         public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
         public double MinWidth { get { return (double)GetValue(MinWidthProperty); } set { SetValue(MinWidthProperty, value); } }
-        public double MinHeight { get { return (double)GetValue(MinHeightProperty); } set { SetValue(MinHeightProperty, value); } }
         public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
         public HorizontalAlignment HorizontalAlignment { get { return (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); } set { SetValue(HorizontalAlignmentProperty, value); } }
         public VerticalAlignment VerticalAlignment { get { return (VerticalAlignment)GetValue(VerticalAlignmentProperty); } set { SetValue(VerticalAlignmentProperty, value); } }
         public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
         public string Name { get { return (string)GetValue(NameProperty); } set { SetValue(NameProperty, value); } }
-        public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
         public DependencyObject Parent { get { return ParentElement; } }
-        public ResourceDictionary Resources { get; set; }
 
         public double ActualWidth { get; internal set; }
         public double ActualHeight { get; internal set; }
 
         public event SizeChangedEventHandler SizeChanged;
-        public event RoutedEventHandler Loaded;
 
         internal void RaiseSizeChanged(Size previous, Size now)
         {
@@ -258,12 +254,6 @@ namespace System.Windows
             Bindings[dp] = expression;
             expression.Refresh();
             return expression;
-        }
-
-        public BindingExpression GetBindingExpression(DependencyProperty dp)
-        {
-            BindingExpression b;
-            return Bindings.TryGetValue(dp, out b) ? b : null;
         }
 
         public object FindName(string name)

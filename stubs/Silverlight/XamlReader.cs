@@ -34,16 +34,6 @@ namespace System.Windows.Markup
             public object EventTarget;
         }
 
-        public static object Load(string xaml)
-        {
-            return Load(XDocument.Parse(xaml).Root, Assembly.GetCallingAssembly(), new Dictionary<string, object>(), null);
-        }
-
-        internal static object Load(XElement root, Assembly assembly, Dictionary<string, object> nameScope, FrameworkElement templatedParent)
-        {
-            return Build(root, assembly, nameScope ?? new Dictionary<string, object>(), templatedParent);
-        }
-
         internal static object Build(XElement element, Assembly assembly, Dictionary<string, object> nameScope, FrameworkElement templatedParent)
         {
             var context = new Context { Assembly = assembly, NameScope = nameScope, TemplatedParent = templatedParent };
