@@ -201,6 +201,19 @@ namespace Normeza.Controls
             }
         }
 
+        //***********************************************************************
+        /// <summary>
+        /// True when some of the appointment lies in the shown hours of the shown days, that is
+        /// when the visible ticks before and after it leave room for it.
+        /// </summary>
+        //***********************************************************************
+        internal bool IsInShownHours()
+        {
+            Scheduler scheduler = DataSeriesPresenter.Scheduler;
+            Int64 shownTicks = scheduler.VisibleEndTime.Subtract(scheduler.StartTime).Ticks * (scheduler.VisibleEndDate.Subtract(scheduler.VisibleStartDate).Days + 1);
+            return GetTicksBeforeAppointment() + GetTicksAfterAppointment() < shownTicks;
+        }
+
         /// <summary>
         /// Returns the visible ticks from Appointment.End to the end of the visible range, skipping
         /// each day's hours outside StartTime to VisibleEndTime; returns 0 when the end lies past

@@ -129,10 +129,9 @@ namespace Normeza.Controls
 
             AppointmentPresenterContainer.Children.Clear();
 
-            // Date and time-of-day are tested separately, so a booking is kept only if its own end
-            // time is after StartTime and its own begin time is before EndTime, whatever its days
-            // are.
-            foreach (var a in DataSeries.Where(a => a.End.Date >= Scheduler.VisibleStartDate && a.Begin.Date <= Scheduler.VisibleEndDate && a.End.TimeOfDay > Scheduler.StartTime && a.Begin.TimeOfDay < Scheduler.EndTime))
+            // A booking is kept when some of it lies in the shown hours of the shown days, also one
+            // that crosses midnight; one that lies wholly in hidden hours is not.
+            foreach (var a in DataSeries.Where(a => a.End.Date >= Scheduler.VisibleStartDate && a.Begin.Date <= Scheduler.VisibleEndDate))
             {
                 var p = new AppointmentPresenter
                 {
@@ -140,7 +139,8 @@ namespace Normeza.Controls
                     DataSeriesPresenter = this
                 };
 
-                AppointmentPresenterContainer.Children.Add(p);
+                if (p.IsInShownHours())
+                    AppointmentPresenterContainer.Children.Add(p);
             }
 
             UpdateLayers();

@@ -994,7 +994,8 @@ namespace Normeza.Controls
         }
 
         /// <summary>
-        /// Paging moves by the span of the current view: 1, 7 or 5 days.
+        /// Paging moves by one day in the day views and by a week in the week and work-week views,
+        /// since a work week is shown from the Monday of Date.
         /// </summary>
         int GetDaysToChange()
         {
@@ -1005,10 +1006,9 @@ namespace Normeza.Controls
                     return 1;
                 case SchedulerViewMode.CalendarWeek:
                 case SchedulerViewMode.TimelineWeek:
-                    return 7;
                 case SchedulerViewMode.CalendarWorkweek:
                 case SchedulerViewMode.TimelineWorkweek:
-                    return 5;
+                    return 7;
             }
             // An unknown view mode returns 0, so the paging buttons do nothing.
             return 0;

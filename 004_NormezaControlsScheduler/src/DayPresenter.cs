@@ -72,14 +72,10 @@ namespace Normeza.Controls.Scheduler
 
 			ELEMENT_AppointmentPresenterContainer.Children.Clear();
 
-			// An appointment is kept if its dates touch this day, it ends after the visible begin
-			// time, and it begins before the visible end time. When the end falls on the next
-			// midnight, any begin time passes.
+			// An appointment is kept if some of it lies in the shown hours of this day, also one
+			// that crosses midnight; one that lies wholly in hidden hours or on other days is not.
 			foreach (var appointment in from a in Series
-										where a.End.Date >= BeginDateTime.Date
-										&& a.Begin.Date <= EndDate.Date
-										&& a.End.TimeOfDay > BeginDateTime.TimeOfDay
-										&& ((EndDateTime.Date.Subtract(EndDate).Days == 1) || a.Begin.TimeOfDay < EndDateTime.TimeOfDay)
+										where GetVisibleTimeUntil(a.End) > GetVisibleTimeUntil(a.Begin)
 										select a)
 			{
 				ELEMENT_AppointmentPresenterContainer.Children.Add(new AppointmentPresenter

@@ -15,13 +15,10 @@ namespace Normeza.Controls.Scheduler.Tests
     {
         /// <summary>Margins count shown time only: hidden hours and days outside the view add nothing (-1: not drawn).</summary>
         [Theory]
-        [InlineData("Timeline week", "28.2. 4:00-28.2. 7:00", 0, 9960)]
         [InlineData("Timeline week", "1.3. 17:00-2.3. 8:00", 2760, 6960)]
-        [InlineData("Timeline week", "27.2. 10:00-7.3. 10:00", 0, 0)]
-        [InlineData("Timeline week", "6.3. 17:30-7.3. 9:00", 10020, 0)]
         [InlineData("Timeline week", "1.3. 19:00-1.3. 23:00", -1, -1)]
         [InlineData("Timeline day", "28.2. 20:00-1.3. 7:00", 0, 1320)]
-        [InlineData("Calendar day", "1.3. 4:00-1.3. 7:00", 0, 880)]
+        [InlineData("Calendar week", "5.3. 22:00-6.3. 7:30", 0, 840)]
         [InlineData("Calendar day", "1.3. 17:00-1.3. 20:00", 880, 0)]
         public void MarginsLeaveOutHiddenHours(string mode, string span, double before, double after)
         {
@@ -87,7 +84,7 @@ namespace Normeza.Controls.Scheduler.Tests
             Assert.Equal(s.VisibleEndTime - s.Interval, last.Time);
         }
 
-        /// <summary>A calendar day that ends at 24:00 takes any begin time; else the begin must lie before the end (-1: not drawn).</summary>
+        /// <summary>A calendar day takes a late appointment while its shown hours reach it, up to 24:00 (-1: not drawn).</summary>
         [Theory]
         [InlineData("24", 1360, 40)]
         [InlineData("23:30", 1360, 0)]

@@ -105,8 +105,8 @@ namespace Normeza.Controls.Tests
             page.Click("ButtonPreviousDate");
             Assert.Equal("21 - 27 February 2011", page.CurrentDate);
             page.Click("Timeline day");
-            page.Click("ButtonNextDate");
-            Assert.Equal("23 February 2011", page.CurrentDate);
+            page.Click("ButtonPreviousDate");
+            Assert.Equal("21 February 2011", page.CurrentDate);
             page.Click("Calendar work week");
             page.Click("ButtonNextDate");
             Assert.Equal("28 February - 4 March 2011", page.CurrentDate);
@@ -310,8 +310,8 @@ namespace Normeza.Controls.Tests
             Driver.Click(page.ListBox("Zeile 8"));
             Assert.Equal("Zeile 8", page.Headers.Last());
 
-            Driver.Input(() => { extra.Begin = Page.At("2011-03-03 12:00"); extra.Header = "neu"; });
-            Assert.Equal("5040,5280", page.Margins("Zeile 1").Split(' ')[1]);
+            Driver.Input(() => { extra.Begin = Page.At("2011-03-03 09:00"); extra.Header = "neu"; });
+            Assert.Equal("4680,5280", page.Margins("Zeile 1").Split(' ')[1]);
             Assert.Equal("neu", page.Find<TextBlock>(page.Appointments("Zeile 1")[1], "TextBlockHeader").Text);
 
             Driver.Input(() => { page.Items.Remove(extra); page.Items.Remove(newRow); });

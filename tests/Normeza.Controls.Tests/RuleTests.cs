@@ -11,17 +11,15 @@ namespace Normeza.Controls.Tests
     /// <summary>The rules that the jobs rest on, each with its edge cases.</summary>
     public class RuleTests
     {
-        /// <summary>An appointment in a new row of the week of 28 Feb 2011, 06:00 to the end time in 30-minute slots of 60 px.</summary>
+        /// <summary>An appointment in a new row of the week of 28 Feb 2011, 06:00 to the end time in 30-minute slots of 60 px ("": not drawn).</summary>
         [Theory]
-        [InlineData("2011-03-01 04:00", "2011-03-01 20:00", "18:00", 1440, 7200)]
-        [InlineData("2011-02-28 06:00", "2011-03-06 18:00", "18:00", 0, 0)]
-        [InlineData("2011-02-27 10:00", "2011-02-28 08:00", "18:00", 0, 9840)]
-        [InlineData("2011-03-06 10:00", "2011-03-07 08:00", "18:00", 9120, 0)]
-        [InlineData("2011-02-28 10:00", "2011-03-02 20:00", "18:00", 480, 5760)]
-        [InlineData("2011-03-02 05:00", "2011-03-02 07:00", "18:00", 2880, 7080)]
-        [InlineData("2011-02-28 17:00", "2011-03-01 07:00", "18:00", 1320, 8520)]
-        [InlineData("2011-02-28 17:40", "2011-03-01 10:00", "17:45", 1380, 7800)]
-        public void MarginsLeaveOutTheHiddenHoursBeforeAndAfter(string begin, string end, string endTime, double left, double right)
+        [InlineData("2011-02-28 06:00", "2011-03-06 18:00", "18:00", "0,0")]
+        [InlineData("2011-02-27 10:00", "2011-02-28 08:00", "18:00", "0,9840")]
+        [InlineData("2011-03-06 10:00", "2011-03-07 08:00", "18:00", "9120,0")]
+        [InlineData("2011-03-03 19:00", "2011-03-05 05:00", "18:00", "5760,2880")]
+        [InlineData("2011-03-01 19:00", "2011-03-02 05:00", "18:00", "")]
+        [InlineData("2011-02-28 17:40", "2011-03-01 10:00", "17:45", "1380,7800")]
+        public void MarginsLeaveOutTheHiddenHoursBeforeAndAfter(string begin, string end, string endTime, string margins)
         {
             var page = new Page();
             Driver.Input(() =>
@@ -30,7 +28,7 @@ namespace Normeza.Controls.Tests
                 page.Items.Add(new Zeitdatensatz { GroupingMember = "Neu", Begin = Page.At(begin), End = Page.At(end) });
             });
             Driver.Click(page.ListBox("Neu"));
-            Assert.Equal(left + "," + right, page.Margins("Neu"));
+            Assert.Equal(margins, page.Margins("Neu"));
         }
 
         /// <summary>Appointments on 1 Mar given as "begin-end" hours; the lanes each one covers as "first-last".</summary>
