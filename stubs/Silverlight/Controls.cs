@@ -43,15 +43,14 @@ namespace System.Windows.Controls
         }
 
         /// <summary>
-        /// Applies the explicit and the default style, builds the template and calls
-        /// OnApplyTemplate; the layout pass calls it once for each control.
+        /// Applies the default style, builds the template and calls OnApplyTemplate; the layout
+        /// pass calls it once for each control.
         /// </summary>
         public bool ApplyTemplate()
         {
             if (TemplateApplied)
                 return false;
             TemplateApplied = true;
-            ApplyStyle(Style);
             var key = DefaultStyleKey as Type;
             object style;
             if (key != null && ResourceDictionary.GenericTheme(key.Assembly).TryGetValue(key, out style))
@@ -66,8 +65,6 @@ namespace System.Windows.Controls
 
         void ApplyStyle(Style style)
         {
-            if (style == null)
-                return;
             foreach (var setter in style.Setters)
             {
                 var dp = DependencyProperty.Find(GetType(), setter.Property);
@@ -87,7 +84,6 @@ namespace System.Windows.Controls
         internal virtual IEnumerable<UIElement> LooklessChildren { get { return Enumerable.Empty<UIElement>(); } }
 
         protected virtual void OnMouseLeftButtonDown(MouseButtonEventArgs e) { }
-        protected virtual void OnMouseLeftButtonUp(MouseButtonEventArgs e) { }
         protected virtual void OnMouseRightButtonDown(MouseButtonEventArgs e) { }
         protected virtual void OnMouseWheel(MouseWheelEventArgs e) { }
         protected virtual void OnMouseEnter(MouseEventArgs e) { }
@@ -95,7 +91,6 @@ namespace System.Windows.Controls
         protected virtual void OnMouseLeave(MouseEventArgs e) { }
 
         internal void OnMouseLeftButtonDownInternal(MouseButtonEventArgs e) { OnMouseLeftButtonDown(e); }
-        internal void OnMouseLeftButtonUpInternal(MouseButtonEventArgs e) { OnMouseLeftButtonUp(e); }
         internal void OnMouseRightButtonDownInternal(MouseButtonEventArgs e) { OnMouseRightButtonDown(e); }
         internal void OnMouseWheelInternal(MouseWheelEventArgs e) { OnMouseWheel(e); }
     }
@@ -381,20 +376,11 @@ namespace System.Windows.Controls
             }
         }
 
+        /// <summary>The items of the stand-in's menus are elements themselves.</summary>
         internal virtual UIElement ContainerFor(object item)
         {
-            if (item is UIElement)
-                return (UIElement)item;
-            if (ItemTemplate != null)
-            {
-                var generated = (FrameworkElement)ItemTemplate.LoadContent();
-                generated.DataContext = item;
-                return generated;
-            }
-            return new TextBlock { Text = item == null ? "" : item.ToString() };
+            return (UIElement)item;
         }
-
-        internal IEnumerable<UIElement> Containers { get { return _containers; } }
 
         internal override IEnumerable<UIElement> LooklessChildren { get { return _containers; } }
     }
@@ -480,7 +466,7 @@ namespace System.Windows.Controls.Primitives
         protected virtual void OnClick()
         {
             if (Click != null)
-                Click(this, new RoutedEventArgs { OriginalSource = this });
+                Click(this, new RoutedEventArgs());
         }
 
         internal void PerformClick() { OnClick(); }
@@ -489,10 +475,8 @@ namespace System.Windows.Controls.Primitives
     public class ToggleButton : ButtonBase
     {
         public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false, OnIsCheckedChanged));
-        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(ToggleButton), null);
 
         public bool? IsChecked { get { return (bool?)GetValue(IsCheckedProperty); } set { SetValue(IsCheckedProperty, value); } }
-        public bool IsThreeState { get { return (bool)GetValue(IsThreeStateProperty); } set { SetValue(IsThreeStateProperty, value); } }
 
         public event RoutedEventHandler Checked;
         public event RoutedEventHandler Unchecked;
@@ -503,13 +487,13 @@ namespace System.Windows.Controls.Primitives
             var button = (ToggleButton)d;
             var handler = e.NewValue == null ? button.Indeterminate : (bool)e.NewValue ? button.Checked : button.Unchecked;
             if (handler != null)
-                handler(button, new RoutedEventArgs { OriginalSource = button });
+                handler(button, new RoutedEventArgs());
         }
 
-        /// <summary>Checked goes to unchecked (indeterminate when three-state), unchecked to checked, indeterminate to unchecked.</summary>
+        /// <summary>Checked goes to unchecked, unchecked to checked, indeterminate to unchecked.</summary>
         protected override void OnClick()
         {
-            IsChecked = IsChecked == true ? (IsThreeState ? (bool?)null : false) : IsChecked.HasValue;
+            IsChecked = IsChecked == false;
             base.OnClick();
         }
     }

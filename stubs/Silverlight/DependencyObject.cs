@@ -38,16 +38,14 @@ namespace System.Windows
     /// </summary>
     public class DependencyProperty
     {
-        DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata, bool attached)
+        DependencyProperty(string name, Type propertyType, PropertyMetadata metadata)
         {
-            Name = name; PropertyType = propertyType; OwnerType = ownerType; Metadata = metadata; IsAttached = attached;
+            Name = name; PropertyType = propertyType; Metadata = metadata;
         }
 
         internal string Name { get; private set; }
         internal Type PropertyType { get; private set; }
-        internal Type OwnerType { get; private set; }
         internal PropertyMetadata Metadata { get; private set; }
-        internal bool IsAttached { get; private set; }
 
         internal object DefaultValue
         {
@@ -61,12 +59,12 @@ namespace System.Windows
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            return new DependencyProperty(name, propertyType, ownerType, typeMetadata, false);
+            return new DependencyProperty(name, propertyType, typeMetadata);
         }
 
         public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
         {
-            return new DependencyProperty(name, propertyType, ownerType, defaultMetadata, true);
+            return new DependencyProperty(name, propertyType, defaultMetadata);
         }
 
         /// <summary>Finds the property that a type declares as the static field NameProperty.</summary>
@@ -80,8 +78,6 @@ namespace System.Windows
             }
             return null;
         }
-
-        public override string ToString() { return OwnerType.Name + "." + Name; }
     }
 
     public abstract class DependencyObject

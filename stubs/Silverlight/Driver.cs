@@ -59,7 +59,7 @@ namespace SilverlightStandIn
                 return;
             Input(() =>
             {
-                Route(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs { OriginalSource = element });
+                Route(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs());
                 if (element is ButtonBase)
                     ((ButtonBase)element).PerformClick();
                 else if (element is MenuItem)
@@ -69,17 +69,17 @@ namespace SilverlightStandIn
 
         public static void LeftMouseDown(UIElement element)
         {
-            Input(() => Route(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs { OriginalSource = element }));
+            Input(() => Route(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs()));
         }
 
         public static void RightMouseDown(UIElement element)
         {
-            Input(() => Route(element, UIElement.MouseRightButtonDownEvent, new MouseButtonEventArgs { OriginalSource = element }));
+            Input(() => Route(element, UIElement.MouseRightButtonDownEvent, new MouseButtonEventArgs()));
         }
 
         public static void Wheel(UIElement element, int delta)
         {
-            Input(() => Route(element, UIElement.MouseWheelEvent, new MouseWheelEventArgs(delta) { OriginalSource = element }));
+            Input(() => Route(element, UIElement.MouseWheelEvent, new MouseWheelEventArgs(delta)));
         }
 
         public static void Spin(Spinner spinner, SpinDirection direction)
@@ -146,13 +146,6 @@ namespace SilverlightStandIn
             var text = new StringBuilder();
             foreach (var root in LayoutManager.Roots(null))
                 Dump(root, 0, text);
-            return text.ToString();
-        }
-
-        public static string Dump(UIElement element)
-        {
-            var text = new StringBuilder();
-            Dump(element, 0, text);
             return text.ToString();
         }
 

@@ -52,17 +52,17 @@ namespace System.Windows
                     }
                     changed |= applied;
                 }
-                var resized = new List<KeyValuePair<FrameworkElement, Size>>();
+                var resized = new List<FrameworkElement>();
                 foreach (var root in Roots(start))
                     Arrange(root, HostSize.Width, HostSize.Height, resized);
                 foreach (var r in resized)
-                    r.Key.RaiseSizeChanged(r.Value, new Size(r.Key.ActualWidth, r.Key.ActualHeight));
+                    r.RaiseSizeChanged();
                 if (!changed && resized.Count == 0)
                     return;
             }
         }
 
-        static void Arrange(UIElement element, double width, double height, List<KeyValuePair<FrameworkElement, Size>> resized)
+        static void Arrange(UIElement element, double width, double height, List<FrameworkElement> resized)
         {
             var fe = element as FrameworkElement;
             if (element.Visibility == Visibility.Collapsed)
@@ -74,7 +74,7 @@ namespace System.Windows
             }
             if (fe != null && (fe.ActualWidth != width || fe.ActualHeight != height))
             {
-                resized.Add(new KeyValuePair<FrameworkElement, Size>(fe, new Size(fe.ActualWidth, fe.ActualHeight)));
+                resized.Add(fe);
                 fe.ActualWidth = width;
                 fe.ActualHeight = height;
             }

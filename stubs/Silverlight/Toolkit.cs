@@ -14,9 +14,6 @@ namespace System.Windows.Controls
 {
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
-        public IList RemovedItems { get; private set; }
-        public IList AddedItems { get; private set; }
     }
 
     public class DatePicker : Control
@@ -31,7 +28,7 @@ namespace System.Windows.Controls
         {
             var picker = (DatePicker)d;
             if (picker.SelectedDateChanged != null)
-                picker.SelectedDateChanged(picker, new SelectionChangedEventArgs(e.OldValue == null ? new object[0] : new[] { e.OldValue }, e.NewValue == null ? new object[0] : new[] { e.NewValue }) { OriginalSource = picker });
+                picker.SelectedDateChanged(picker, new SelectionChangedEventArgs());
         }
     }
 
@@ -53,7 +50,7 @@ namespace System.Windows.Controls
                 Spin(this, e);
         }
 
-        internal void PerformSpin(SpinDirection direction) { OnSpin(new SpinEventArgs(direction) { OriginalSource = this }); }
+        internal void PerformSpin(SpinDirection direction) { OnSpin(new SpinEventArgs(direction)); }
     }
 
     public class ButtonSpinner : Spinner
@@ -135,7 +132,7 @@ namespace System.Windows.Controls
                     break;
                 }
             if (Click != null)
-                Click(this, new RoutedEventArgs { OriginalSource = this });
+                Click(this, new RoutedEventArgs());
         }
 
         internal void PerformClick() { OnClick(); }
@@ -211,5 +208,4 @@ namespace System.Windows.Input
     }
 
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
-    public delegate void MouseWheelEventHandler(object sender, MouseWheelEventArgs e);
 }

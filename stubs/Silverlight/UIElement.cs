@@ -42,32 +42,27 @@ namespace System.Windows
 
     public class RoutedEvent
     {
-        internal RoutedEvent(string name) { Name = name; }
-        internal string Name { get; private set; }
+        internal RoutedEvent() { }
     }
 
     public class RoutedEventArgs : EventArgs
     {
-        public object OriginalSource { get; internal set; }
     }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
     public class SizeChangedEventArgs : RoutedEventArgs
     {
-        internal SizeChangedEventArgs(Size previousSize, Size newSize) { PreviousSize = previousSize; NewSize = newSize; }
-        public Size PreviousSize { get; private set; }
-        public Size NewSize { get; private set; }
     }
 
     public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
 
     public abstract class UIElement : DependencyObject
     {
-        public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent("MouseLeftButtonDown");
-        public static readonly RoutedEvent MouseLeftButtonUpEvent = new RoutedEvent("MouseLeftButtonUp");
-        public static readonly RoutedEvent MouseRightButtonDownEvent = new RoutedEvent("MouseRightButtonDown");
-        public static readonly RoutedEvent MouseWheelEvent = new RoutedEvent("MouseWheel");
+        public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent();
+        public static readonly RoutedEvent MouseLeftButtonUpEvent = new RoutedEvent();
+        public static readonly RoutedEvent MouseRightButtonDownEvent = new RoutedEvent();
+        public static readonly RoutedEvent MouseWheelEvent = new RoutedEvent();
 
         public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), null);
 
@@ -78,7 +73,6 @@ namespace System.Windows
         public event MouseButtonEventHandler MouseLeftButtonDown { add { AddHandler(MouseLeftButtonDownEvent, value, false); } remove { RemoveHandler(MouseLeftButtonDownEvent, value); } }
         public event MouseButtonEventHandler MouseLeftButtonUp { add { AddHandler(MouseLeftButtonUpEvent, value, false); } remove { RemoveHandler(MouseLeftButtonUpEvent, value); } }
         public event MouseButtonEventHandler MouseRightButtonDown { add { AddHandler(MouseRightButtonDownEvent, value, false); } remove { RemoveHandler(MouseRightButtonDownEvent, value); } }
-        public event MouseWheelEventHandler MouseWheel { add { AddHandler(MouseWheelEvent, value, false); } remove { RemoveHandler(MouseWheelEvent, value); } }
 
         public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo)
         {
@@ -102,26 +96,12 @@ namespace System.Windows
             if (control != null)
             {
                 if (routedEvent == MouseLeftButtonDownEvent) control.OnMouseLeftButtonDownInternal((MouseButtonEventArgs)e);
-                else if (routedEvent == MouseLeftButtonUpEvent) control.OnMouseLeftButtonUpInternal((MouseButtonEventArgs)e);
                 else if (routedEvent == MouseRightButtonDownEvent) control.OnMouseRightButtonDownInternal((MouseButtonEventArgs)e);
                 else if (routedEvent == MouseWheelEvent) control.OnMouseWheelInternal((MouseWheelEventArgs)e);
             }
             foreach (var h in _handlers.Where(h => h.Key == routedEvent).ToList())
-                if (!IsHandled(e) || h.Value.Value)
-                {
-                    if (h.Value.Key is MouseButtonEventHandler)
-                        ((MouseButtonEventHandler)h.Value.Key)(this, (MouseButtonEventArgs)e);
-                    else
-                        ((MouseWheelEventHandler)h.Value.Key)(this, (MouseWheelEventArgs)e);
-                }
-        }
-
-        internal static bool IsHandled(RoutedEventArgs e)
-        {
-            var b = e as MouseButtonEventArgs;
-            if (b != null) return b.Handled;
-            var w = e as MouseWheelEventArgs;
-            return w != null && w.Handled;
+                if (!((MouseButtonEventArgs)e).Handled || h.Value.Value)
+                    ((MouseButtonEventHandler)h.Value.Key)(this, (MouseButtonEventArgs)e);
         }
 
         #region Tree
@@ -189,7 +169,6 @@ namespace System.Windows
         public static readonly DependencyProperty MarginProperty = DependencyProperty.Register("Margin", typeof(Thickness), typeof(FrameworkElement), null);
         public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(FrameworkElement), new PropertyMetadata(HorizontalAlignment.Stretch));
         public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(FrameworkElement), new PropertyMetadata(VerticalAlignment.Stretch));
-        public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(Style), typeof(FrameworkElement), null);
         public static readonly DependencyProperty NameProperty = DependencyProperty.Register("Name", typeof(string), typeof(FrameworkElement), new PropertyMetadata(string.Empty));
 
         internal Dictionary<string, object> NameScope;
@@ -203,7 +182,6 @@ namespace System.Windows
         public Thickness Margin { get { return (Thickness)GetValue(MarginProperty); } set { SetValue(MarginProperty, value); } }
         public HorizontalAlignment HorizontalAlignment { get { return (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); } set { SetValue(HorizontalAlignmentProperty, value); } }
         public VerticalAlignment VerticalAlignment { get { return (VerticalAlignment)GetValue(VerticalAlignmentProperty); } set { SetValue(VerticalAlignmentProperty, value); } }
-        public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
         public string Name { get { return (string)GetValue(NameProperty); } set { SetValue(NameProperty, value); } }
         public DependencyObject Parent { get { return ParentElement; } }
 
@@ -212,10 +190,10 @@ namespace System.Windows
 
         public event SizeChangedEventHandler SizeChanged;
 
-        internal void RaiseSizeChanged(Size previous, Size now)
+        internal void RaiseSizeChanged()
         {
             if (SizeChanged != null)
-                SizeChanged(this, new SizeChangedEventArgs(previous, now) { OriginalSource = this });
+                SizeChanged(this, new SizeChangedEventArgs());
         }
 
         internal override object GetInheritedOrDefault(DependencyProperty dp)

@@ -1,7 +1,7 @@
 // Stand-in of Silverlight 4's XAML reader (System.Windows.Markup): builds objects of the stand-in's
 // types and of clr-namespace types from XAML, with attribute values converted to the target type,
-// attached properties, property elements, content properties, x:Name/x:Key, styles, templates,
-// visual state groups, {Binding}, {TemplateBinding}, {x:Null} and event handlers of the component.
+// attached properties, property elements, content properties, x:Name, styles, templates, visual
+// state groups, {Binding}, {TemplateBinding} and event handlers of the component.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 
 namespace System.Windows.Markup
@@ -54,20 +53,14 @@ namespace System.Windows.Markup
             Create(root, context, component);
         }
 
-        internal static Type ResolveType(XName name, Assembly assembly)
+        /// <summary>A clr-namespace type from the assembly that the namespace names, else a type of the stand-in.</summary>
+        internal static Type ResolveType(XName name)
         {
             string ns = name.NamespaceName;
             if (ns.StartsWith("clr-namespace:", StringComparison.Ordinal))
             {
                 var parts = ns.Substring("clr-namespace:".Length).Split(';');
-                string fullName = parts[0] + "." + name.LocalName;
-                Assembly target = assembly;
-                if (parts.Length > 1 && parts[1].StartsWith("assembly="))
-                {
-                    try { target = Assembly.Load(new AssemblyName(parts[1].Substring("assembly=".Length))); }
-                    catch (System.IO.IOException) { target = typeof(XamlReader).Assembly; }
-                }
-                var type = (target == null ? null : target.GetType(fullName)) ?? typeof(XamlReader).Assembly.GetType(fullName);
+                var type = Assembly.Load(new AssemblyName(parts[1].Substring("assembly=".Length))).GetType(parts[0] + "." + name.LocalName);
                 if (type != null)
                     return type;
             }
@@ -82,7 +75,7 @@ namespace System.Windows.Markup
 
         static object Create(XElement element, Context context, object existing)
         {
-            var type = existing != null ? existing.GetType() : ResolveType(element.Name, context.Assembly);
+            var type = existing != null ? existing.GetType() : ResolveType(element.Name);
             if (typeof(FrameworkTemplate).IsAssignableFrom(type))
                 return CreateTemplate(element, type, context);
 
@@ -93,9 +86,9 @@ namespace System.Windows.Markup
 
             foreach (var attribute in element.Attributes())
             {
-                if (attribute.IsNamespaceDeclaration || attribute.Name == X + "Class" || attribute.Name == X + "Key")
+                if (attribute.IsNamespaceDeclaration || attribute.Name == X + "Class")
                     continue;
-                if (attribute.Name == X + "Name" || (attribute.Name.LocalName == "Name" && attribute.Name.Namespace == XNamespace.None))
+                if (attribute.Name == X + "Name")
                 {
                     context.NameScope[attribute.Value] = instance;
                     if (fe != null)
@@ -111,7 +104,7 @@ namespace System.Windows.Markup
                 string local = attribute.Name.LocalName;
                 if (local.Contains('.'))
                 {
-                    var ownerType = ResolveType(attribute.Name.Namespace == XNamespace.None ? element.GetDefaultNamespace() + local.Split('.')[0] : attribute.Name.Namespace + local.Split('.')[0], context.Assembly);
+                    var ownerType = ResolveType(attribute.Name.Namespace == XNamespace.None ? element.GetDefaultNamespace() + local.Split('.')[0] : attribute.Name.Namespace + local.Split('.')[0]);
                     var dp = DependencyProperty.Find(ownerType, local.Split('.')[1]);
                     if (dp == null)
                         throw new XamlParseException("Unknown attached property " + local);
@@ -134,11 +127,11 @@ namespace System.Windows.Markup
                     continue;
                 var content = type.GetCustomAttributes(typeof(ContentPropertyAttribute), true).OfType<ContentPropertyAttribute>().FirstOrDefault();
                 if (instance is IDictionary)
-                    AddToDictionary((IDictionary)instance, child, value, context);
+                    AddToDictionary((IDictionary)instance, value);
                 else if (content == null)
                     throw new XamlParseException(type.Name + " takes no content");
                 else
-                    AssignOrAdd(instance, content.Name, value, child, context);
+                    AssignOrAdd(instance, content.Name, value, child);
             }
             return instance;
         }
@@ -154,15 +147,10 @@ namespace System.Windows.Markup
             return template;
         }
 
-        static void AddToDictionary(IDictionary dictionary, XElement child, object value, Context context)
+        /// <summary>A style goes into a resource dictionary under its TargetType.</summary>
+        static void AddToDictionary(IDictionary dictionary, object value)
         {
-            var key = child == null ? null : (string)child.Attribute(X + "Key");
-            object dictionaryKey = key;
-            if (dictionaryKey == null && value is Style)
-                dictionaryKey = ((Style)value).TargetType;
-            if (dictionaryKey == null && value is ControlTemplate)
-                dictionaryKey = ((ControlTemplate)value).TargetType;
-            dictionary[dictionaryKey] = value;
+            dictionary[((Style)value).TargetType] = value;
         }
 
         static void SetPropertyElement(object instance, XElement propertyElement, Context context)
@@ -172,7 +160,7 @@ namespace System.Windows.Markup
             if (values.Count == 0 && propertyElement.Value.Trim().Length > 0)
                 values.Add(propertyElement.Value.Trim());
 
-            var ownerType = ResolveType(propertyElement.Name.Namespace + parts[0], context.Assembly);
+            var ownerType = ResolveType(propertyElement.Name.Namespace + parts[0]);
             if (ownerType == typeof(VisualStateManager) && parts[1] == "VisualStateGroups")
             {
                 var groups = VisualStateManager.GetVisualStateGroups((FrameworkElement)instance);
@@ -189,11 +177,11 @@ namespace System.Windows.Markup
                 return;
             }
             foreach (var value in values)
-                AssignOrAdd(instance, parts[1], value, null, context);
+                AssignOrAdd(instance, parts[1], value, null);
         }
 
         /// <summary>Adds to a collection property, or sets the property.</summary>
-        static void AssignOrAdd(object instance, string member, object value, XElement valueElement, Context context)
+        static void AssignOrAdd(object instance, string member, object value, XElement valueElement)
         {
             var property = instance.GetType().GetProperty(member, BindingFlags.Public | BindingFlags.Instance);
             if (property == null)
@@ -201,7 +189,7 @@ namespace System.Windows.Markup
             var current = property.GetValue(instance, null);
             if (current is IDictionary && !(value is IDictionary))
             {
-                AddToDictionary((IDictionary)current, valueElement, value, context);
+                AddToDictionary((IDictionary)current, value);
                 return;
             }
             if (current is IList && !(value is IList) && !property.PropertyType.IsInstanceOfType(value))
@@ -235,12 +223,6 @@ namespace System.Windows.Markup
             {
                 string body = text.Trim('{', '}').Trim();
                 string kind = body.Split(' ', ',')[0];
-                if (kind == "x:Null")
-                {
-                    if (dp != null) ((DependencyObject)instance).SetValue(dp, null);
-                    else type.GetProperty(member).SetValue(instance, null, null);
-                    return;
-                }
                 if (dp == null || !(instance is FrameworkElement))
                     throw new XamlParseException("Markup extension on a member that cannot be bound: " + member);
                 var binding = new Binding();
@@ -319,7 +301,7 @@ namespace System.Windows.Markup
             if (type == typeof(string) || type == typeof(object))
                 return text;
             if (type == typeof(double))
-                return text == "Auto" ? double.NaN : double.Parse(text, Invariant);
+                return double.Parse(text, Invariant);
             if (type == typeof(int))
                 return int.Parse(text, Invariant);
             if (type == typeof(bool))
@@ -328,8 +310,6 @@ namespace System.Windows.Markup
                 return Enum.Parse(type, text, true);
             if (type == typeof(TimeSpan))
                 return TimeSpan.Parse(text, Invariant);
-            if (type == typeof(DateTime))
-                return DateTime.Parse(text, Invariant);
             if (type == typeof(Thickness))
             {
                 var n = Numbers(text);
@@ -345,8 +325,6 @@ namespace System.Windows.Markup
                     return new GridLength(text == "*" ? 1 : double.Parse(text.TrimEnd('*'), Invariant), GridUnitType.Star);
                 return new GridLength(double.Parse(text, Invariant));
             }
-            if (type == typeof(Color))
-                return ParseColor(text);
             if (type == typeof(Brush) || type == typeof(SolidColorBrush))
                 return new SolidColorBrush(ParseColor(text));
             if (type == typeof(FontWeight))
@@ -355,12 +333,8 @@ namespace System.Windows.Markup
             {
                 var parts = text.Split(':');
                 XNamespace ns = parts.Length == 2 ? element.GetNamespaceOfPrefix(parts[0]) : element.GetDefaultNamespace();
-                return XamlReader.ResolveType(ns + parts[parts.Length - 1], null);
+                return XamlReader.ResolveType(ns + parts[parts.Length - 1]);
             }
-            if (type == typeof(Uri))
-                return new Uri(text, UriKind.RelativeOrAbsolute);
-            if (type == typeof(ImageSource))
-                return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
             throw new XamlParseException("Cannot convert \"" + text + "\" to " + type.Name);
         }
 
