@@ -124,11 +124,9 @@ namespace Normeza.Controls.Scheduler
 				Margin = new Thickness { Top = pixelsBefore, Bottom = pixelsAfter, Left = 0, Right = 0 };
 		}
 
-		//***********************************************************************
 		/// <summary>
 		/// Converts a time into pixels, IntervalSize pixels per Interval.
 		/// </summary>
-		//***********************************************************************
 		double GetPixelsFromTime(TimeSpan time)
 		{
 			return OwningScheduler.IntervalSize / OwningScheduler.Interval.Ticks * time.Ticks;
@@ -138,38 +136,39 @@ namespace Normeza.Controls.Scheduler
 
 		#region .WireEvents / UnwireEvents.
 
-		//***********************************************************************
 		/// <summary>
 		/// Wires the PropertyChanged event of the appointment.
 		/// </summary>
-		//***********************************************************************
 		void WireNotifyPropertyChangedEvent()
 		{
 			if (_appointment != null)
 				_appointment.PropertyChanged += new PropertyChangedEventHandler(OnAppointmentPropertyChanged);
 		}
 
-		//***********************************************************************
 		/// <summary>
 		/// Unwires the PropertyChanged event of the previous appointment.
 		/// </summary>
-		//***********************************************************************
 		void UnwireNotifyPropertyChangedEvent()
 		{
 			if (_appointment != null)
 				_appointment.PropertyChanged -= new PropertyChangedEventHandler(OnAppointmentPropertyChanged);
 		}
 
-		//***********************************************************************
 		/// <summary>
 		/// Redraws the appointment, and the container's layers, since a change to Begin or End can
 		/// move it in relation to the others.
 		/// </summary>
-		//***********************************************************************
 		void OnAppointmentPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			if (OwningScheduler == null)
 				return;
+			// A presenter that a redraw or a rebuild of the containers has dropped lets go of the
+			// appointment, or each change would redraw every dropped container once more.
+			if (Parent == null || AppointmentContainer.Parent == null)
+			{
+				UnwireNotifyPropertyChangedEvent();
+				return;
+			}
 
 			UpdateAppointmentPresenter();
 			AppointmentContainer.UpdateLayers();
@@ -209,12 +208,10 @@ namespace Normeza.Controls.Scheduler
 
 		#region .Event Handlers.
 
-		//***********************************************************************
 		/// <summary>
 		/// A left click selects the appointment. Marked handled, so the container keeps it selected
 		/// instead of clearing SelectedItem.
 		/// </summary>
-		//***********************************************************************
 		void ELEMENT_Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			if (OwningScheduler != null)
@@ -222,11 +219,9 @@ namespace Normeza.Controls.Scheduler
 			e.Handled = true;
 		}
 
-		//***********************************************************************
 		/// <summary>
 		/// A right click enables the menu items that act on an appointment and opens the menu.
 		/// </summary>
-		//***********************************************************************
 		void ELEMENT_Border_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			// Marked handled before the scheduler check, so the right-click never reaches the
@@ -243,11 +238,9 @@ namespace Normeza.Controls.Scheduler
 			OwningScheduler.ShowContextMenu(e);
 		}
 
-		//***********************************************************************
 		/// <summary>
 		/// Asks the scheduler to raise its delete event for this appointment.
 		/// </summary>
-		//***********************************************************************
 		void ELEMENT_ButtonDelete_Click(object sender, RoutedEventArgs e)
 		{
 			if (OwningScheduler != null)

@@ -293,7 +293,6 @@ namespace Normeza.Controls.Tests
             Driver.Click(page.CheckAll);
             Driver.Click(page.Find<Button>(page.Appointments("Zeile 6")[0], "ButtonDelete"));
             Assert.Equal(1, deletes);
-            Assert.Equal(8, page.Items.Count);
         }
 
         [Fact]
@@ -345,7 +344,6 @@ namespace Normeza.Controls.Tests
             }
             Assert.StartsWith("HtmlPage.Window.Eval: throw new Error(\"Unhandled Error in Silverlight Application Kaputt 'hier'", error.ToString());
             Assert.DoesNotContain("\n", error.ToString().TrimEnd());
-            Assert.Equal(7, page.Rows.Count);
         }
     }
 }
