@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -107,6 +109,68 @@ namespace Normeza.Controls.Scheduler
 				    OwningScheduler.SelectedItem = null;
 				}
 				OwningScheduler.SelectedAppointmentContainer = this;
+			}
+		}
+
+		/// <summary>
+		/// Lays overlapping appointments into lanes of the presenter grid: its columns in a calendar
+		/// day, its rows in a timeline row.
+		/// </summary>
+		internal void UpdateLanes(bool lanesAreRows)
+		{
+			DependencyProperty laneProperty = lanesAreRows ? Grid.RowProperty : Grid.ColumnProperty;
+			DependencyProperty laneSpanProperty = lanesAreRows ? Grid.RowSpanProperty : Grid.ColumnSpanProperty;
+			ELEMENT_AppointmentPresenterContainer.RowDefinitions.Clear();
+			ELEMENT_AppointmentPresenterContainer.ColumnDefinitions.Clear();
+
+			// This lazy query is evaluated again over Children each time it is enumerated.
+			var appointmentPresenters = ELEMENT_AppointmentPresenterContainer.Children.OfType<AppointmentPresenter>();
+
+			// Lane count is the largest number of others overlapping any one appointment, plus
+			// one for itself; three appointments that all overlap give 2 + 1 = 3 lanes.
+			int maxOverlaps = 0;
+			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
+			{
+				int overlaps = appointmentPresenters.Count(a => a.Appointment != appointmentPresenter.Appointment
+					&& AreAppointmentsOverlapping(a.Appointment, appointmentPresenter.Appointment));
+				if (overlaps > maxOverlaps)
+					maxOverlaps = overlaps;
+			}
+			maxOverlaps++;
+
+			var lanesList = new List<List<AppointmentPresenter>>();
+			for (int x = 0; x < maxOverlaps; x++)
+			{
+				if (lanesAreRows)
+					ELEMENT_AppointmentPresenterContainer.RowDefinitions.Add(new RowDefinition());
+				else
+					ELEMENT_AppointmentPresenterContainer.ColumnDefinitions.Add(new ColumnDefinition());
+				lanesList.Add(new List<AppointmentPresenter>());
+			}
+
+			// Taken in order of Begin, each presenter first spans every lane and then takes the
+			// first lane where it overlaps nothing; its span ends before the next lane holding one
+			// it overlaps. Presenters it overlaps in earlier lanes shrink to a single lane.
+			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
+			{
+				appointmentPresenter.SetValue(laneSpanProperty, maxOverlaps);
+
+				for (int x = 0; x < lanesList.Count; x++)
+				{
+					var overlaps = lanesList[x].Where(a => a.Appointment != appointmentPresenter.Appointment
+						&& AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)).ToList();
+					if (overlaps.Count == 0)
+					{
+						appointmentPresenter.SetValue(laneProperty, x);
+						lanesList[x].Add(appointmentPresenter);
+						int next = lanesList.FindIndex(x + 1, l => l.Any(a => AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)));
+						if (next > 0)
+							appointmentPresenter.SetValue(laneSpanProperty, next - x);
+						break;
+					}
+					foreach (var overlap in overlaps)
+						overlap.SetValue(laneSpanProperty, 1);
+				}
 			}
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -87,61 +86,11 @@ namespace Normeza.Controls.Scheduler
             UpdateLayers();
 		}
 
-        internal override void UpdateLayers()
-        {
-            // Reset Columns defines
-            ELEMENT_AppointmentPresenterContainer.ColumnDefinitions.Clear();
-			
-            // This lazy query is evaluated again over Children each time it is enumerated.
-            var appointmentPresenters = ELEMENT_AppointmentPresenterContainer.Children.OfType<AppointmentPresenter>();
-
-			// Column count is the largest number of others overlapping any one appointment, plus
-			// one for itself; three appointments that all overlap give 2 + 1 = 3 columns.
-			int maxOverlaps = 0;
-            foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a=>a.Appointment.Begin))
-			{
-				var overlaps = appointmentPresenters.Where(a => a.Appointment != appointmentPresenter.Appointment
-					&& AppointmentContainer.AreAppointmentsOverlapping(a.Appointment, appointmentPresenter.Appointment));
-				if (overlaps.Count() > maxOverlaps)
-					maxOverlaps = overlaps.Count();
-			}
-			maxOverlaps++;
-
-			var columnsList = new List<List<AppointmentPresenter>>();
-			for (int x = 0; x < maxOverlaps; x++)
-			{
-				ELEMENT_AppointmentPresenterContainer.ColumnDefinitions.Add(new ColumnDefinition());
-				columnsList.Add(new List<AppointmentPresenter>());
-			}
-
-			// Taken in order of Begin, each presenter first spans every column and then takes the
-			// first column where it overlaps nothing; its span ends before the next column holding
-			// one it overlaps. Presenters it overlaps in earlier columns shrink to a single column.
-			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
-			{
-				Grid.SetColumnSpan(appointmentPresenter, maxOverlaps);
-
-				for (int x = 0; x < columnsList.Count(); x++)
-				{
-					var columnListOfAppointmentPresenters = columnsList[x];
-					var overlaps = columnListOfAppointmentPresenters.Where(a => a.Appointment != appointmentPresenter.Appointment
-						&& AppointmentContainer.AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment));
-					if (overlaps.Count() == 0)
-					{
-						Grid.SetColumn(appointmentPresenter, x);
-						columnListOfAppointmentPresenters.Add(appointmentPresenter);
-						int right = columnsList.FindIndex(x + 1, c => c.Any(a => AppointmentContainer.AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)));
-						if (right > 0)
-							Grid.SetColumnSpan(appointmentPresenter, right - x);
-						break;
-					}
-					foreach (var appointPresAA in overlaps)
-					{
-						Grid.SetColumnSpan(appointPresAA, 1);
-					}
-				}
-			}
-        }
+		internal override void UpdateLayers()
+		{
+			// Overlapping appointments stand side by side, one column a layer.
+			UpdateLanes(false);
+		}
 
 		#endregion
 	}

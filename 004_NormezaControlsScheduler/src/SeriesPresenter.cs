@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -73,53 +72,7 @@ namespace Normeza.Controls.Scheduler
 		internal override void UpdateLayers()
 		{
 			// Overlapping appointments are laid one above the other, one row a layer.
-			ELEMENT_AppointmentPresenterContainer.RowDefinitions.Clear();
-
-			var appointmentPresenters = ELEMENT_AppointmentPresenterContainer.Children.OfType<AppointmentPresenter>();
-
-			// Row count is the largest number of others overlapping any one appointment, plus one
-			// for itself.
-			int maxOverlaps = 0;
-			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
-			{
-				int overlaps = appointmentPresenters.Count(a => a.Appointment != appointmentPresenter.Appointment
-					&& AppointmentContainer.AreAppointmentsOverlapping(a.Appointment, appointmentPresenter.Appointment));
-				if (overlaps > maxOverlaps)
-					maxOverlaps = overlaps;
-			}
-			maxOverlaps++;
-
-			var rowsList = new List<List<AppointmentPresenter>>();
-			for (int y = 0; y < maxOverlaps; y++)
-			{
-				ELEMENT_AppointmentPresenterContainer.RowDefinitions.Add(new RowDefinition());
-				rowsList.Add(new List<AppointmentPresenter>());
-			}
-
-			// Taken in order of Begin, each presenter first spans every row and then takes the first
-			// row where it overlaps nothing; its span ends above the next row holding one it overlaps.
-			// Presenters it overlaps in earlier rows shrink to one row.
-			foreach (var appointmentPresenter in appointmentPresenters.OrderBy(a => a.Appointment.Begin))
-			{
-				Grid.SetRowSpan(appointmentPresenter, maxOverlaps);
-
-				for (int y = 0; y < rowsList.Count; y++)
-				{
-					var overlaps = rowsList[y].Where(a => a.Appointment != appointmentPresenter.Appointment
-						&& AppointmentContainer.AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)).ToList();
-					if (overlaps.Count == 0)
-					{
-						Grid.SetRow(appointmentPresenter, y);
-						rowsList[y].Add(appointmentPresenter);
-						int below = rowsList.FindIndex(y + 1, r => r.Any(a => AppointmentContainer.AreAppointmentsOverlapping(appointmentPresenter.Appointment, a.Appointment)));
-						if (below > 0)
-							Grid.SetRowSpan(appointmentPresenter, below - y);
-						break;
-					}
-					foreach (var overlap in overlaps)
-						Grid.SetRowSpan(overlap, 1);
-				}
-			}
+			UpdateLanes(true);
 		}
 
 		#endregion
