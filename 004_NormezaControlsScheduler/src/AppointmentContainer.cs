@@ -113,6 +113,29 @@ namespace Normeza.Controls.Scheduler
 		}
 
 		/// <summary>
+		/// Rebuilds the presenters for Series, and UpdateLayers then arranges them into lanes. An
+		/// appointment is kept if some of it lies in the shown hours of the container's days, also
+		/// one that crosses midnight; one that lies wholly in hidden hours or on other days is not.
+		/// </summary>
+		internal void UpdateAppointmentContainer()
+		{
+			if (Series == null || OwningScheduler == null || ELEMENT_AppointmentPresenterContainer == null)
+				return;
+
+			ELEMENT_AppointmentPresenterContainer.Children.Clear();
+
+			foreach (var appointment in Series.Where(a => GetVisibleTimeUntil(a.End) > GetVisibleTimeUntil(a.Begin)))
+			{
+				ELEMENT_AppointmentPresenterContainer.Children.Add(new AppointmentPresenter
+				{
+					Appointment = appointment,
+					AppointmentContainer = this
+				});
+			}
+			UpdateLayers();
+		}
+
+		/// <summary>
 		/// Lays overlapping appointments into lanes of the presenter grid: its columns in a calendar
 		/// day, its rows in a timeline row.
 		/// </summary>

@@ -64,28 +64,6 @@ namespace Normeza.Controls.Scheduler
 			}
 		}
 
-		internal override void UpdateAppointmentContainer()
-		{
-			if (Series == null || OwningScheduler == null || ELEMENT_AppointmentPresenterContainer == null)
-				return;
-
-			ELEMENT_AppointmentPresenterContainer.Children.Clear();
-
-			// An appointment is kept if some of it lies in the shown hours of this day, also one
-			// that crosses midnight; one that lies wholly in hidden hours or on other days is not.
-			foreach (var appointment in from a in Series
-										where GetVisibleTimeUntil(a.End) > GetVisibleTimeUntil(a.Begin)
-										select a)
-			{
-				ELEMENT_AppointmentPresenterContainer.Children.Add(new AppointmentPresenter
-                {
-                    Appointment = appointment,
-					AppointmentContainer = this
-				});
-			}
-            UpdateLayers();
-		}
-
 		internal override void UpdateLayers()
 		{
 			// Overlapping appointments stand side by side, one column a layer.

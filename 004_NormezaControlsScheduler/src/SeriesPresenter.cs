@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -47,26 +46,6 @@ namespace Normeza.Controls.Scheduler
 				if (OwningScheduler == null) return DateTime.MaxValue;
 				else return OwningScheduler.EndDate;
 			}
-		}
-
-		internal override void UpdateAppointmentContainer()
-		{
-			if (Series == null || OwningScheduler == null || ELEMENT_AppointmentPresenterContainer == null)
-				return;
-
-			ELEMENT_AppointmentPresenterContainer.Children.Clear();
-
-			// An appointment is kept if some of it lies in the shown hours of the shown days; one
-			// that lies wholly in hidden hours or outside the days has no shown time.
-			foreach (var appointment in Series.Where(a => GetVisibleTimeUntil(a.End) > GetVisibleTimeUntil(a.Begin)))
-			{
-				ELEMENT_AppointmentPresenterContainer.Children.Add(new AppointmentPresenter
-				{
-					Appointment = appointment,
-					AppointmentContainer = this
-				});
-			}
-			UpdateLayers();
 		}
 
 		internal override void UpdateLayers()
