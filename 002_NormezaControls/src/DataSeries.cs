@@ -81,7 +81,7 @@ namespace Normeza.Controls
         /// </summary>
         public DataSeriesPresenter DataSeriesPresenter
         {
-            // Once this is set, Add, Insert, RemoveAt, Remove and the indexer setter each redraw
+            // Once this is set, Add, Insert, RemoveAt, Remove, Clear and the indexer setter each redraw
             // it at once. Adding many items therefore redraws once per item.
             get { return _dataSeriesPresenter; }
             set { _dataSeriesPresenter = value; }
@@ -223,6 +223,8 @@ namespace Normeza.Controls
         public void Clear()
         {
             InternalList.Clear();
+            if (DataSeriesPresenter != null)
+                DataSeriesPresenter.UpdateDataSeriesPresenter();
         }
 
         /// <summary>

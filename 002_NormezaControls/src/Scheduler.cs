@@ -158,6 +158,7 @@ namespace Normeza.Controls
             e.Handled = true;
             ELEMENT_MenuItemCopyDay.IsEnabled = false;
             ELEMENT_MenuItemCopyAppointment.IsEnabled = false;
+            ELEMENT_MenuItemCopyDataSeries.IsEnabled = false;
             ELEMENT_MenuItemPaste.IsEnabled = false;
             ELEMENT_MenuItemDeleteDay.IsEnabled = false;
             ELEMENT_MenuItemDeleteRange.IsEnabled = false;
@@ -919,12 +920,18 @@ namespace Normeza.Controls
                     {
                         var ds = this.DataSeries.FirstOrDefault(d => Equals(d.Key, appointment.GroupingMember));
                         if (ds == null)
-                            return;
+                            continue;
                         ds.Remove(appointment);
                         // A series left without appointments is dropped, so no empty rows remain.
                         if (ds.Count == 0)
                             this.DataSeries.Remove(ds);
                     }    
+                    break;
+                // The new appointment is added before the old one is removed, so a row that keeps its
+                // group stays where it is.
+                case NotifyCollectionChangedAction.Replace:
+                    OnItemsSourceCollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, e.NewItems));
+                    OnItemsSourceCollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, e.OldItems));
                     break;
                 // Reset carries no item lists, so the series are rebuilt from ItemsSource.
                 case NotifyCollectionChangedAction.Reset:

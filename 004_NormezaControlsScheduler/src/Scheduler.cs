@@ -698,23 +698,23 @@ namespace Normeza.Controls.Scheduler
         /// <summary>
         /// The Series change handler is detached while the collection is cleared and refilled. This
         /// prevents UpdateSeries from rebuilding the layout once per added series. The handler is
-        /// attached again afterwards and a single rebuild follows.
+        /// attached again afterwards and a single rebuild follows, also when ItemsSource is null.
         /// </summary>
         private void InitializeSeries()
         {
             Series.CollectionChanged -= OnSeriesCollectionChanged;
             Series.Clear();
 
-            if (ItemsSource == null)
-                return;
-
-            // Series are ordered by the first appearance of each GroupingMember in ItemsSource.
-            foreach (IGrouping<Object, IAppointment> current in ItemsSource.GroupBy(a => a.GroupingMember))
+            if (ItemsSource != null)
             {
-                Series series = new Series(current.Key, current);
-                series.OwningScheduler = this;
-                series.CollectionChanged += new NotifyCollectionChangedEventHandler(OnSeriesAppointmentsCollectionChanged);
-                Series.Add(series);
+                // Series are ordered by the first appearance of each GroupingMember in ItemsSource.
+                foreach (IGrouping<Object, IAppointment> current in ItemsSource.GroupBy(a => a.GroupingMember))
+                {
+                    Series series = new Series(current.Key, current);
+                    series.OwningScheduler = this;
+                    series.CollectionChanged += new NotifyCollectionChangedEventHandler(OnSeriesAppointmentsCollectionChanged);
+                    Series.Add(series);
+                }
             }
 
             Series.CollectionChanged += new NotifyCollectionChangedEventHandler(OnSeriesCollectionChanged);
@@ -761,7 +761,7 @@ namespace Normeza.Controls.Scheduler
                         series = Series.FirstOrDefault(d => Equals(d.Key, appointment.GroupingMember));
 
                         if (series == null)
-                            return;
+                            continue;
 
                         series.Remove(appointment);
                         series.NotifyCollectionChanged(NotifyCollectionChangedAction.Replace, null, appointment);
@@ -770,6 +770,12 @@ namespace Normeza.Controls.Scheduler
                         if (series.Count == 0)
                             Series.Remove(series);
                     }
+                    break;
+                // The new appointment is added before the old one is removed, so a row that keeps
+                // its group stays where it is.
+                case NotifyCollectionChangedAction.Replace:
+                    OnItemsSourceCollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, e.NewItems));
+                    OnItemsSourceCollectionChanged(sender, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, e.OldItems));
                     break;
                 // After a Reset the series are rebuilt from the whole ItemsSource.
                 case NotifyCollectionChangedAction.Reset:

@@ -242,6 +242,12 @@ namespace Normeza.Controls.Scheduler.Tests
             Assert.Equal(new Thickness(6120, 0, 3840, 0), Shown(s, "Review").Margin);
             Driver.Input(() => items.Add(new Appointment { GroupingMember = "Anna Berg", Header = "New", Begin = added.Begin, End = added.End }));
             Assert.False(Box(s, "Anna Berg").IsChecked);
+            Driver.Input(() => items[items.IndexOf(added)] = new Appointment { GroupingMember = "John Doe", Header = "Swap", Begin = added.Begin, End = added.End });
+            Assert.Equal(new Thickness(6120, 0, 3840, 0), Shown(s, "Swap").Margin);
+            Assert.DoesNotContain(All<AppointmentPresenter>(s), p => Text(p) == "Review");
+            Driver.Input(() => s.ItemsSource = null);
+            Assert.Empty(All<SeriesPresenter>(s));
+            Driver.Input(() => { s.ItemsSource = items; s.ShowRow("John Doe"); });
             Driver.Input(items.Clear);
             Assert.Empty(All<SeriesPresenter>(s));
             Assert.Empty(All<ListBoxItem>(s));

@@ -317,6 +317,10 @@ namespace Normeza.Controls.Tests
             Assert.Equal("1440,7200", page.Margins("Zeile 1"));
             Assert.Equal(Zeilen, page.Headers);
             Assert.Equal(7, page.ListBoxes.Count);
+            Driver.Input(() => page.Items[page.Items.IndexOf(page.Row("Zeile 1").DataSeries[0])] = extra);
+            Assert.Equal("4680,5280", page.Margins("Zeile 1"));
+            Driver.Input(() => page.Row("Zeile 1").DataSeries.Clear());
+            Assert.Empty(page.Appointments("Zeile 1"));
 
             Driver.Input(() => page.Items.Clear());
             Assert.Empty(page.Rows);
