@@ -48,7 +48,7 @@ namespace Normeza.Controls.Scheduler
         new private const string TemplateChild_ScrollViewerSeriesHeaders = "ScrollViewerSeriesHeaders";
         new private const string TemplateChild_GridIntervalPresenterContainer = "GridIntervalPresenterContainer";
 
-        const double DEFAULT_IntervalSizeCalender = 40;
+        const double DEFAULT_IntervalSizeCalendar = 40;
         const double DEFAULT_IntervalSizeTimeline = 60;
         const double DEFAULT_SeriesHeight = 100;
 
@@ -496,10 +496,10 @@ namespace Normeza.Controls.Scheduler
 
             if (ELEMENT_DataSeriesHeaderContainer != null)
             {
-                SeriesHeader dataSeriesHeaderContainer = ELEMENT_DataSeriesHeaderContainer.Children.OfType<SeriesHeader>().FirstOrDefault(a => a.Series == series);
+                SeriesHeader seriesHeader = ELEMENT_DataSeriesHeaderContainer.Children.OfType<SeriesHeader>().FirstOrDefault(a => a.Series == series);
 
-                if (dataSeriesHeaderContainer != null)
-                    dataSeriesHeaderContainer.IsSelected = selectionState;
+                if (seriesHeader != null)
+                    seriesHeader.IsSelected = selectionState;
             }
         }
 
@@ -1006,7 +1006,7 @@ namespace Normeza.Controls.Scheduler
         /// <summary>
         /// Gets called when the HorizontalOffset of the scrollviewer changed
         /// </summary>
-        private void OnScrollViewerDataSeriesContainerHorizontalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        private void OnScrollViewerIntervalPresenterContainerHorizontalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             if (ELEMENT_ScrollViewerDayHeaders != null)
                 ELEMENT_ScrollViewerDayHeaders.ScrollToHorizontalOffset((double)e.NewValue);
@@ -1015,16 +1015,16 @@ namespace Normeza.Controls.Scheduler
         /// <summary>
         /// Gets called when the VerticalOffset of the scrollviewer changed
         /// </summary>
-        private void OnScrollViewerDataSeriesContainerVerticalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        private void OnScrollViewerIntervalPresenterContainerVerticalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             if (ELEMENT_ScrollViewerSeriesHeaders != null)
                 ELEMENT_ScrollViewerSeriesHeaders.ScrollToVerticalOffset((double)e.NewValue);
         }
 
         /// <summary>
-        /// Gets called when the Visibility of the ScrollViewerDataSeriesContainer horizontal scrolbar
+        /// Gets called when the Visibility of the ScrollViewerIntervalPresenterContainer horizontal scrollbar changed
         /// </summary>
-        private void OnScrollViewerDataSeriesContainerComputedHorizontalScrollBarVisibilityChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        private void OnScrollViewerIntervalPresenterContainerComputedHorizontalScrollBarVisibilityChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             // The fillers reserve the space that a visible scroll bar takes from the content, so
             // the header strips stay aligned with it.
@@ -1033,18 +1033,18 @@ namespace Normeza.Controls.Scheduler
         }
 
         /// <summary>
-        /// Gets called when the Visibility of the ScrollViewerDataSeriesContainer vertical scrolbar
+        /// Gets called when the Visibility of the ScrollViewerIntervalPresenterContainer vertical scrollbar changed
         /// </summary>
-        private void OnScrollViewerDataSeriesContainerComputedVerticalScrollBarVisibilityChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        private void OnScrollViewerIntervalPresenterContainerComputedVerticalScrollBarVisibilityChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             if (ELEMENT_RectangleVerticalScrollBarFiller != null)
                 ELEMENT_RectangleVerticalScrollBarFiller.Width = ELEMENT_ScrollViewerIntervalPresenterContainer.ComputedVerticalScrollBarVisibility == Visibility.Visible ? 17 : 0;
         }
 
         /// <summary>
-        /// Gets called when the VerticalOffset of the ScrollViewerDataSeriesHeader has changed
+        /// Gets called when the VerticalOffset of the ScrollViewerSeriesHeaders has changed
         /// </summary>
-        private void OnScrollViewerScrollViewerDataSeriesHeaderContainerVerticalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        private void OnScrollViewerSeriesHeadersVerticalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             if (ELEMENT_ScrollViewerIntervalPresenterContainer != null)
                 ELEMENT_ScrollViewerIntervalPresenterContainer.ScrollToVerticalOffset((double)e.NewValue);
@@ -1202,10 +1202,10 @@ namespace Normeza.Controls.Scheduler
             {
                 ELEMENT_ScrollViewerIntervalPresenterContainer.SizeChanged += ELEMENT_ScrollViewerIntervalPresenterContainer_SizeChanged;
 
-                Helper.RegisterForNotification("HorizontalOffset", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerDataSeriesContainerHorizontalOffsetChanged);
-                Helper.RegisterForNotification("VerticalOffset", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerDataSeriesContainerVerticalOffsetChanged);
-                Helper.RegisterForNotification("ComputedHorizontalScrollBarVisibility", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerDataSeriesContainerComputedHorizontalScrollBarVisibilityChanged);
-                Helper.RegisterForNotification("ComputedVerticalScrollBarVisibility", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerDataSeriesContainerComputedVerticalScrollBarVisibilityChanged);
+                Helper.RegisterForNotification("HorizontalOffset", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerIntervalPresenterContainerHorizontalOffsetChanged);
+                Helper.RegisterForNotification("VerticalOffset", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerIntervalPresenterContainerVerticalOffsetChanged);
+                Helper.RegisterForNotification("ComputedHorizontalScrollBarVisibility", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerIntervalPresenterContainerComputedHorizontalScrollBarVisibilityChanged);
+                Helper.RegisterForNotification("ComputedVerticalScrollBarVisibility", ELEMENT_ScrollViewerIntervalPresenterContainer, OnScrollViewerIntervalPresenterContainerComputedVerticalScrollBarVisibilityChanged);
             }
 
 
@@ -1215,7 +1215,7 @@ namespace Normeza.Controls.Scheduler
             ELEMENT_ScrollViewerSeriesHeaders = (ScrollViewer)GetTemplateChild(TemplateChild_ScrollViewerSeriesHeaders);
             if (ELEMENT_ScrollViewerSeriesHeaders != null)
             {
-                Helper.RegisterForNotification("VerticalOffset", ELEMENT_ScrollViewerSeriesHeaders, OnScrollViewerScrollViewerDataSeriesHeaderContainerVerticalOffsetChanged);
+                Helper.RegisterForNotification("VerticalOffset", ELEMENT_ScrollViewerSeriesHeaders, OnScrollViewerSeriesHeadersVerticalOffsetChanged);
             }
 
             ELEMENT_IntervalHeaderContainerTimeline = (StackPanel)GetTemplateChild(TemplateChild_IntervalHeaderContainerTimeline);
@@ -1450,7 +1450,7 @@ namespace Normeza.Controls.Scheduler
                 if (InternalViewMode == InternalViewMode.Timeline)
                     return DEFAULT_IntervalSizeTimeline;
 
-                return DEFAULT_IntervalSizeCalender;
+                return DEFAULT_IntervalSizeCalendar;
             }
             set
             {

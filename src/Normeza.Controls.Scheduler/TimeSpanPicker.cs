@@ -202,7 +202,7 @@ namespace Normeza.Controls.Scheduler
         internal class TimeSpanConverter : IValueConverter
         {
 
-            #region .Additional 
+            #region .IValueConverter Members.
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
                 TimeSpan? time = value as TimeSpan?;

@@ -22,7 +22,7 @@ namespace Normeza.Controls.Testing
         private DateTime _begin;
         private DateTime _end;
         private bool _isReadOnly;
-        private bool _IsSelected;
+        private bool _isSelected;
 
         /// <summary>
         /// Unlike the other properties, this setter raises no PropertyChanged. Bindings to
@@ -30,8 +30,8 @@ namespace Normeza.Controls.Testing
         /// </summary>
         public bool IsSelected
         {
-            get { return _IsSelected; }
-            set { _IsSelected = value; }
+            get { return _isSelected; }
+            set { _isSelected = value; }
         }
 
         public object GroupingMember {

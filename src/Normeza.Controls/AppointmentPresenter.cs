@@ -224,24 +224,24 @@ namespace Normeza.Controls
             if (Appointment.End > DataSeriesPresenter.Scheduler.MaximumVisibleDateTime)
                 return 0;
 
-            TimeSpan visibleBefore = (DataSeriesPresenter.Scheduler.VisibleEndDate.AddDays(1).Subtract(Appointment.End));
-            Int32 restDaysBefore = DataSeriesPresenter.Scheduler.VisibleEndDate.Subtract(Appointment.End.Date).Days;
+            TimeSpan visibleAfter = (DataSeriesPresenter.Scheduler.VisibleEndDate.AddDays(1).Subtract(Appointment.End));
+            Int32 restDaysAfter = DataSeriesPresenter.Scheduler.VisibleEndDate.Subtract(Appointment.End.Date).Days;
             // Removes the hidden tail of each whole day between Appointment.End and
             // VisibleEndDate, so only the visible StartTime to VisibleEndTime band counts toward
             // the margin.
-            visibleBefore = visibleBefore.Subtract(TimeSpan.FromTicks(TimeSpan.FromDays(1).Subtract(DataSeriesPresenter.Scheduler.VisibleEndTime).Ticks*restDaysBefore));
-            visibleBefore = visibleBefore.Subtract(TimeSpan.FromTicks(DataSeriesPresenter.Scheduler.StartTime.Ticks*restDaysBefore));
+            visibleAfter = visibleAfter.Subtract(TimeSpan.FromTicks(TimeSpan.FromDays(1).Subtract(DataSeriesPresenter.Scheduler.VisibleEndTime).Ticks*restDaysAfter));
+            visibleAfter = visibleAfter.Subtract(TimeSpan.FromTicks(DataSeriesPresenter.Scheduler.StartTime.Ticks*restDaysAfter));
             // The last visible day is trimmed only after the later of the appointment end and
             // VisibleEndTime, because an end inside the hidden tail must not lose the whole tail
             // again.
-            visibleBefore = (Appointment.End.TimeOfDay <= DataSeriesPresenter.Scheduler.VisibleEndTime)
-                                ? visibleBefore.Subtract(TimeSpan.FromDays(1).Subtract(DataSeriesPresenter.Scheduler.VisibleEndTime))
-                                : visibleBefore.Subtract(TimeSpan.FromDays(1).Subtract(Appointment.End.TimeOfDay));
+            visibleAfter = (Appointment.End.TimeOfDay <= DataSeriesPresenter.Scheduler.VisibleEndTime)
+                                ? visibleAfter.Subtract(TimeSpan.FromDays(1).Subtract(DataSeriesPresenter.Scheduler.VisibleEndTime))
+                                : visibleAfter.Subtract(TimeSpan.FromDays(1).Subtract(Appointment.End.TimeOfDay));
             // An end before StartTime falls in the hidden morning, so the hidden part from that
             // end up to StartTime is taken off as well.
             if (Appointment.End.TimeOfDay < DataSeriesPresenter.Scheduler.StartTime)
-                visibleBefore = visibleBefore.Subtract(DataSeriesPresenter.Scheduler.StartTime.Subtract(Appointment.End.TimeOfDay));
-            return visibleBefore.Ticks;
+                visibleAfter = visibleAfter.Subtract(DataSeriesPresenter.Scheduler.StartTime.Subtract(Appointment.End.TimeOfDay));
+            return visibleAfter.Ticks;
         }
 
         /// <summary>

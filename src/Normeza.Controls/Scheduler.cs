@@ -214,7 +214,7 @@ namespace Normeza.Controls
            
             if (ELEMENT_ScrollViewerDataSeriesHeaderContainer != null)
             {
-                Helper.RegisterForNotification("VerticalOffset", ELEMENT_ScrollViewerDataSeriesHeaderContainer, OnScrollViewerScrollViewerDataSeriesHeaderContainerVerticalOffsetChanged);
+                Helper.RegisterForNotification("VerticalOffset", ELEMENT_ScrollViewerDataSeriesHeaderContainer, OnScrollViewerDataSeriesHeaderContainerVerticalOffsetChanged);
             }
 
             if (ELEMENT_ScrollViewerDataSeriesContainer != null)
@@ -962,7 +962,7 @@ namespace Normeza.Controls
                 ELEMENT_ScrollViewerIntervalHeaderContainer.ScrollToHorizontalOffset((double)e.NewValue);
         }
 
-        void OnScrollViewerScrollViewerDataSeriesHeaderContainerVerticalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        void OnScrollViewerDataSeriesHeaderContainerVerticalOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             // The row headers and the grid scroll each other vertically. This doesn't loop,
             // because setting an unchanged offset raises no further change.
