@@ -46,8 +46,7 @@ namespace Normeza.Controls.Scheduler
 				if (OwningScheduler == null) return DateTime.MaxValue;
 				else
 				{
-					DateTime endDate = OwningScheduler.BeginDate;
-					endDate = endDate.AddDays(DayOfWeek);
+					DateTime endDate = OwningScheduler.BeginDate.AddDays(DayOfWeek);
 					// This is the day plus VisibleEndTime. With a begin date on Monday, offset 2
 					// and an end time of 24:00, it gives Thursday 00:00.
 					return endDate.Add(OwningScheduler.VisibleEndTime);

@@ -23,30 +23,30 @@ namespace Normeza.Controls.Scheduler
     {
         #region Const
 
-        new private const string TemplateChild_IntervalPresenterContainer = "IntervalPresenterContainer";
-        new private const string TemplateChild_AppointmentPresenterContainer = "AppointmentPresenterContainer";
-        new private const string TemplateChild_ButtonNextDate = "ButtonNextDate";
-        new private const string TemplateChild_ButtonPreviousDate = "ButtonPreviousDate";
-        new private const string TemplateChild_DatePicker = "DatePicker";
-        new private const string TemplateChild_TextBlockCurrentDate = "TextBlockCurrentDate";
-        new private const string TemplateChild_ListBoxVisibleDataSeries = "ListBoxVisibleDataSeries";
-        new private const string TemplateChild_CheckBoxCheckAll = "CheckBoxCheckAll";
-        new private const string TemplateChild_ScrollViewerIntervalPresenterContainer = "ScrollViewerIntervalPresenterContainer";
-        new private const string TemplateChild_ExpanderVisibleSeries = "ExpanderVisibleSeries";
-        new private const string TemplateChild_RectangleVerticalScrollBarFiller = "RectangleVerticalScrollBarFiller";
-        new private const string TemplateChild_RectangleHorizontalScrollBarFiller = "RectangleHorizontalScrollBarFiller";
-        new private const string TemplateChild_ScrollViewerDayHeaders = "ScrollViewerDayHeaders";
-        new private const string TemplateChild_DayHeaderContainer = "DayHeaderContainer";
-        new private const string TemplateChild_StackPanelOrderButtons = "StackPanelOrderButtons";
-        new private const string TemplateChild_ButtonOrderUp = "ButtonOrderUp";
-        new private const string TemplateChild_ButtonOrderDown = "ButtonOrderDown";
-        new private const string TemplateChild_ButtonOrderFirst = "ButtonOrderFirst";
-        new private const string TemplateChild_ButtonOrderLast = "ButtonOrderLast";
-        new private const string TemplateChild_IntervalHeaderContainerTimeline = "IntervalHeaderContainerTimeline";
-        new private const string TemplateChild_IntervalHeaderContainerCalendar = "IntervalHeaderContainerCalendar";
-        new private const string TemplateChild_DataSeriesHeaderContainer = "DataSeriesHeaderContainer";
-        new private const string TemplateChild_ScrollViewerSeriesHeaders = "ScrollViewerSeriesHeaders";
-        new private const string TemplateChild_GridIntervalPresenterContainer = "GridIntervalPresenterContainer";
+        private const string TemplateChild_IntervalPresenterContainer = "IntervalPresenterContainer";
+        private const string TemplateChild_AppointmentPresenterContainer = "AppointmentPresenterContainer";
+        private const string TemplateChild_ButtonNextDate = "ButtonNextDate";
+        private const string TemplateChild_ButtonPreviousDate = "ButtonPreviousDate";
+        private const string TemplateChild_DatePicker = "DatePicker";
+        private const string TemplateChild_TextBlockCurrentDate = "TextBlockCurrentDate";
+        private const string TemplateChild_ListBoxVisibleDataSeries = "ListBoxVisibleDataSeries";
+        private const string TemplateChild_CheckBoxCheckAll = "CheckBoxCheckAll";
+        private const string TemplateChild_ScrollViewerIntervalPresenterContainer = "ScrollViewerIntervalPresenterContainer";
+        private const string TemplateChild_ExpanderVisibleSeries = "ExpanderVisibleSeries";
+        private const string TemplateChild_RectangleVerticalScrollBarFiller = "RectangleVerticalScrollBarFiller";
+        private const string TemplateChild_RectangleHorizontalScrollBarFiller = "RectangleHorizontalScrollBarFiller";
+        private const string TemplateChild_ScrollViewerDayHeaders = "ScrollViewerDayHeaders";
+        private const string TemplateChild_DayHeaderContainer = "DayHeaderContainer";
+        private const string TemplateChild_StackPanelOrderButtons = "StackPanelOrderButtons";
+        private const string TemplateChild_ButtonOrderUp = "ButtonOrderUp";
+        private const string TemplateChild_ButtonOrderDown = "ButtonOrderDown";
+        private const string TemplateChild_ButtonOrderFirst = "ButtonOrderFirst";
+        private const string TemplateChild_ButtonOrderLast = "ButtonOrderLast";
+        private const string TemplateChild_IntervalHeaderContainerTimeline = "IntervalHeaderContainerTimeline";
+        private const string TemplateChild_IntervalHeaderContainerCalendar = "IntervalHeaderContainerCalendar";
+        private const string TemplateChild_DataSeriesHeaderContainer = "DataSeriesHeaderContainer";
+        private const string TemplateChild_ScrollViewerSeriesHeaders = "ScrollViewerSeriesHeaders";
+        private const string TemplateChild_GridIntervalPresenterContainer = "GridIntervalPresenterContainer";
 
         const double DEFAULT_IntervalSizeCalendar = 40;
         const double DEFAULT_IntervalSizeTimeline = 60;
@@ -1543,7 +1543,7 @@ namespace Normeza.Controls.Scheduler
                 // Rounds the visible span down to a whole number of intervals after StartTime. The
                 // long division already truncates. Example: StartTime 08:00, EndTime 17:30 and
                 // Interval 1h give 9.5, which becomes 9 intervals, so the visible end is 17:00.
-                return TimeSpan.FromTicks(((long)Math.Floor((double)((EndTime.Subtract(StartTime)).Ticks / Interval.Ticks)) * Interval.Ticks)).Add(StartTime);
+                return TimeSpan.FromTicks(EndTime.Subtract(StartTime).Ticks / Interval.Ticks * Interval.Ticks).Add(StartTime);
             }
         }
 

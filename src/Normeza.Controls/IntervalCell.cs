@@ -27,7 +27,6 @@ namespace Normeza.Controls
 
         private static void OnDatePropertyChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            IntervalCell icell = (IntervalCell)o;
         }
     }
 }

@@ -436,14 +436,12 @@ namespace Normeza.Controls
         {
             get
             {
-                TimeSpan visibleTime = this.EndTime;
-                visibleTime = visibleTime.Subtract(this.StartTime);
+                TimeSpan visibleTime = this.EndTime.Subtract(this.StartTime);
                 // Whole intervals only. Integer tick division drops the partial last interval, so
                 // Start 08:00, End 17:30 and Interval 1h gives 9.5h, then 9 intervals, so this
                 // returns 17:00. Interval must be non-zero, or the division throws.
-                long ticks = (long)(Math.Floor((double)(visibleTime.Ticks / this.Interval.Ticks))) * this.Interval.Ticks;
-                visibleTime = new TimeSpan(ticks);
-                return visibleTime.Add(this.StartTime);
+                long ticks = visibleTime.Ticks / this.Interval.Ticks * this.Interval.Ticks;
+                return new TimeSpan(ticks).Add(this.StartTime);
             }
         }
 

@@ -42,7 +42,7 @@ namespace Normeza.Controls
                 if (value == null)
                     return TimeSpan.Zero;
 
-                System.Windows.Controls.CatchallTimeParser converter = new System.Windows.Controls.CatchallTimeParser();
+                CatchallTimeParser timeParser = new CatchallTimeParser();
                 // TimeOfDay is always below one day, so the parser can never yield 24:00. These
                 // spellings are mapped to one full day here instead.
                 if (value.ToString().Trim().Equals("24") || value.ToString().Trim().Equals("24:00")
@@ -50,7 +50,7 @@ namespace Normeza.Controls
                     return TimeSpan.FromDays(1);
 
                 DateTime? dt;
-                if (converter.TryParse(value.ToString(), CultureInfo.CurrentCulture, out dt))
+                if (timeParser.TryParse(value.ToString(), CultureInfo.CurrentCulture, out dt))
                     return dt.Value.TimeOfDay;
 
                 return TimeSpan.Zero;
