@@ -197,8 +197,8 @@ namespace Normeza.Controls.Scheduler
 
 			UpdateAppointmentPresenter();
 
-			// The scheduler may have selected the appointment before this presenter existed: 001
-			// selects before the first layout, and every rebuild creates new presenters.
+			// The scheduler may have selected the appointment before this presenter existed: an app
+			// may select it before the first layout, and every rebuild creates new presenters.
 			if (OwningScheduler != null && Appointment != null && OwningScheduler.SelectedItem == Appointment)
 				_isSelected = true;
 			UpdateVisualState();

@@ -10,7 +10,7 @@ using static Normeza.Controls.Scheduler.Tests.Ui;
 
 namespace Normeza.Controls.Scheduler.Tests
 {
-    /// <summary>The rules the jobs rest on, each with its edge cases.</summary>
+    /// <summary>The rules the app tests rest on, each with its edge cases.</summary>
     public class RuleTests
     {
         /// <summary>Margins count shown time only: hidden hours and days outside the view add nothing (-1: not drawn).</summary>

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Normeza.Controls.Scheduler.Tests
 {
-    /// <summary>Starts app 001 and finds what its screen shows.</summary>
+    /// <summary>Starts app Normeza.Controls.Scheduler.Testing and finds what its screen shows.</summary>
     static class Ui
     {
         public static Scheduler Start()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Normeza.Controls.Tests
 {
-    /// <summary>App 003 started as the plug-in starts it, with a few ways to find what its page shows.</summary>
+    /// <summary>App Normeza.Controls.Testing started as the plug-in starts it, with a few ways to find what its page shows.</summary>
     sealed class Page
     {
         public readonly App App = new App();

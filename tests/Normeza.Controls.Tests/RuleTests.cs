@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Normeza.Controls.Tests
 {
-    /// <summary>The rules that the jobs rest on, each with its edge cases.</summary>
+    /// <summary>The rules that the app tests rest on, each with its edge cases.</summary>
     public class RuleTests
     {
         /// <summary>An appointment in a new row of the week of 28 Feb 2011, 06:00 to the end time in 30-minute slots of 60 px ("": not drawn).</summary>

@@ -11,11 +11,11 @@ using static Normeza.Controls.Scheduler.Tests.Ui;
 
 namespace Normeza.Controls.Scheduler.Tests
 {
-    /// <summary>One test a job of JOBS.md part B, through app 001's MainPage.</summary>
-    public class JobTests
+    /// <summary>One test for each thing a user does with the scheduler of app Normeza.Controls.Scheduler.Testing, through its MainPage.</summary>
+    public class AppTests
     {
         [Fact]
-        public void B1_StartShowsJohnDoesWeekWithTheSelectedAppointment()
+        public void StartShowsJohnDoesWeekWithTheSelectedAppointment()
         {
             var s = Start();
             Assert.Equal("28.02.2011 - 06.03.2011", DateText(s));
@@ -38,7 +38,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B2_RowsAreShownAndHiddenByMethodsAndBoxes()
+        public void RowsAreShownAndHiddenByMethodsAndBoxes()
         {
             var s = Start();
             Driver.Input(() => s.ShowRow("James Smith"));
@@ -59,7 +59,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B3_ViewModeButtonsSwitchTimelineAndCalendar()
+        public void ViewModeButtonsSwitchTimelineAndCalendar()
         {
             var s = Start();
             Click("Timeline day");
@@ -95,7 +95,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B4_NavigationMovesByDayOrWeekAndToThePickedDate()
+        public void NavigationMovesByDayOrWeekAndToThePickedDate()
         {
             var s = Start();
             Driver.Click(Named<Button>(s, "ButtonNextDate"));
@@ -113,7 +113,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B5_ClickingSelectsAppointmentsAndHighlightsTheSeries()
+        public void ClickingSelectsAppointmentsAndHighlightsTheSeries()
         {
             var s = Start();
             var changes = new List<SelectedItemChangedEventArgs>();
@@ -140,7 +140,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B6_SeriesHeaderDeleteButtonHidesTheRow()
+        public void SeriesHeaderDeleteButtonHidesTheRow()
         {
             var s = Start();
             Driver.Click(Box(s, "Richard Jameson"));
@@ -150,7 +150,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B7_OrderButtonsMoveTheSelectedRow()
+        public void OrderButtonsMoveTheSelectedRow()
         {
             var s = Start();
             Driver.Click(Named<CheckBox>(s, "CheckBoxCheckAll"));
@@ -166,7 +166,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B8_ContextMenuItemsAutoSizeBoxesAndPickers()
+        public void ContextMenuItemsAutoSizeBoxesAndPickers()
         {
             var s = Start();
             var row = All<SeriesPresenter>(s).Single();
@@ -195,7 +195,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B9_TimePickerStepsParsesAndWraps()
+        public void TimePickerStepsParsesAndWraps()
         {
             var s = Start();
             var menu = Menu(s);
@@ -218,7 +218,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B10_AppointmentDeleteButtonReportsThatAppointment()
+        public void AppointmentDeleteButtonReportsThatAppointment()
         {
             var s = Start();
             var deleted = new List<IAppointment>();
@@ -228,7 +228,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B11_BoundCollectionChangesAreShown()
+        public void BoundCollectionChangesAreShown()
         {
             var s = Start();
             var items = Items(s);
@@ -254,7 +254,7 @@ namespace Normeza.Controls.Scheduler.Tests
         }
 
         [Fact]
-        public void B12_ExceptionFromAnInputIsReportedToThePage()
+        public void ExceptionFromAnInputIsReportedToThePage()
         {
             var s = Start();
             s.OnDeleteClicked += (o, e) => throw new InvalidOperationException("Löschen fehlgeschlagen");

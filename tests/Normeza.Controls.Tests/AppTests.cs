@@ -11,13 +11,13 @@ using Xunit;
 
 namespace Normeza.Controls.Tests
 {
-    /// <summary>One test a job of JOBS.md part A, through app 003's page and the stand-in's driver.</summary>
-    public class JobTests
+    /// <summary>One test for each thing a user does with the scheduler of app Normeza.Controls.Testing, through its page and the stand-in's driver.</summary>
+    public class AppTests
     {
         static readonly string[] Zeilen = Enumerable.Range(1, 7).Select(i => "Zeile " + i).ToArray();
 
         [Fact]
-        public void A1_StartShowsTheTimelineWeekWithHiddenRows()
+        public void StartShowsTheTimelineWeekWithHiddenRows()
         {
             var page = new Page();
             Assert.Equal("28 February - 6 March 2011", page.CurrentDate);
@@ -37,7 +37,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A2_CheckBoxesShowRowsWithPlacedAppointments()
+        public void CheckBoxesShowRowsWithPlacedAppointments()
         {
             var page = new Page();
             Driver.Click(page.CheckAll);
@@ -76,7 +76,7 @@ namespace Normeza.Controls.Tests
         [InlineData("Timeline day", 1, 60, "TimeLine", "1 March 2011")]
         [InlineData("Timeline week", 7, 60, "TimeLine", "28 February - 6 March 2011")]
         [InlineData("Timeline work week", 5, 60, "TimeLine", "28 February - 4 March 2011")]
-        public void A3_ModeButtonsSwitchTheView(string button, int days, double cell, string state, string text)
+        public void ModeButtonsSwitchTheView(string button, int days, double cell, string state, string text)
         {
             var page = new Page();
             Driver.Click(page.CheckAll);
@@ -96,7 +96,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A4_NextPreviousAndDatePickerMoveTheDate()
+        public void NextPreviousAndDatePickerMoveTheDate()
         {
             var page = new Page();
             page.Click("ButtonNextDate");
@@ -117,7 +117,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A5_ClicksSelectAppointmentsAndRows()
+        public void ClicksSelectAppointmentsAndRows()
         {
             var page = new Page();
             var changes = new List<string>();
@@ -145,7 +145,7 @@ namespace Normeza.Controls.Tests
         static string Key(IAppointment appointment) { return appointment == null ? "" : (string)appointment.GroupingMember; }
 
         [Fact]
-        public void A6_HeaderDeleteButtonHidesTheRow()
+        public void HeaderDeleteButtonHidesTheRow()
         {
             var page = new Page();
             Driver.Click(page.CheckAll);
@@ -157,7 +157,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A7_OrderButtonsMoveTheSelectedRowAndHeader()
+        public void OrderButtonsMoveTheSelectedRowAndHeader()
         {
             var page = new Page();
             Driver.Click(page.CheckAll);
@@ -182,7 +182,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A8_ContextMenuEnablesItemsForAnAppointmentAndRaisesEvents()
+        public void ContextMenuEnablesItemsForAnAppointmentAndRaisesEvents()
         {
             var page = new Page();
             var raised = new List<string>();
@@ -205,7 +205,7 @@ namespace Normeza.Controls.Tests
             }
             Assert.Equal(new[] { "copy", "delete", "copy", "delete" }, raised);
             Assert.Single(page.All<ContextMenu>());
-            // Nothing in 002 enables the paste item; once enabled, it raises OnPasteClicked and closes the menu.
+            // Nothing in Normeza.Controls enables the paste item; once enabled, it raises OnPasteClicked and closes the menu.
             page.Scheduler.ELEMENT_MenuItemPaste.IsEnabled = true;
             page.Click("Einfügen");
             Assert.Equal("paste", raised.Last());
@@ -213,7 +213,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A9_MenuSettingsSizeTheGridAndRebuildIt()
+        public void MenuSettingsSizeTheGridAndRebuildIt()
         {
             var page = new Page();
             Driver.Click(page.CheckAll);
@@ -256,7 +256,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A10_TimePickerStepsWrapsParsesAndClamps()
+        public void TimePickerStepsWrapsParsesAndClamps()
         {
             var page = new Page();
             Driver.RightMouseDown(page.Scheduler);
@@ -285,7 +285,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A11_AppointmentDeleteButtonRaisesOnDeleteClicked()
+        public void AppointmentDeleteButtonRaisesOnDeleteClicked()
         {
             var page = new Page();
             int deletes = 0;
@@ -296,7 +296,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A12_CollectionChangesAndPropertyChangesRedraw()
+        public void CollectionChangesAndPropertyChangesRedraw()
         {
             var page = new Page();
             Driver.Click(page.CheckAll);
@@ -330,7 +330,7 @@ namespace Normeza.Controls.Tests
         }
 
         [Fact]
-        public void A13_ExceptionFromAnInputIsReportedThroughTheHtmlPage()
+        public void ExceptionFromAnInputIsReportedThroughTheHtmlPage()
         {
             var page = new Page();
             page.Scheduler.OnDeleteClicked += (s, e) => { throw new InvalidOperationException("Kaputt \"hier\""); };
